@@ -1,0 +1,19 @@
+using System;
+
+namespace I2.Loc.SimpleJSON
+{
+	// Binary JSON
+	public enum JSONBinaryTag
+	{
+		/// <summary>
+		/// Tags start at 1, so a zero tag matches no member.
+		/// </summary>
+		Array = 1,
+		Class = 2,
+		Value = 3,
+		IntValue = 4,
+		DoubleValue = 5,
+		BoolValue = 6,
+		FloatValue = 7,
+	}
+}

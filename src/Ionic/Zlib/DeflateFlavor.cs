@@ -1,0 +1,12 @@
+namespace Ionic.Zlib
+{
+	/// <summary>
+	/// Store is 0, then Fast is 1 and Slow is 2.
+	/// </summary>
+	internal enum DeflateFlavor
+	{
+		Store,
+		Fast,
+		Slow
+	}
+}
