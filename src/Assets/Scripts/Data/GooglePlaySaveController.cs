@@ -1,8 +1,6 @@
 using System;
 using System.Collections;
 using Assets.Scripts.Game.VO;
-using Assets.Scripts.Map;
-using Fabric.Answers;
 using Newtonsoft.Json;
 using SA.Common.Pattern;
 using UnityEngine;

@@ -2,7 +2,6 @@ using System;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.VO;
 using UnityEngine;
-using ArabicSupport;
 using DG.Tweening;
 using Button = UnityEngine.UI.Button;
 using Text = UnityEngine.UI.Text;

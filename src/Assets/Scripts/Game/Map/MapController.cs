@@ -5,10 +5,8 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Game.VO;
 using Assets.Scripts.Utils;
 using DG.Tweening;
-using Fyber;
 using Newtonsoft.Json;
 using UnityEngine;
-using UnityEngine.AI;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
