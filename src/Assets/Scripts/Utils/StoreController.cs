@@ -135,6 +135,7 @@ public class StoreController : MonoBehaviour
 	private void OnProductConsumed(BillingResult billingResult)
 	{
 		// Credits consumable packs once consumption completes. Other SKUs are ignored.
+		if (!billingResult.IsSuccess) return;
 		switch (billingResult.Purchase.SKU)
 		{
 			case Hints0Id:

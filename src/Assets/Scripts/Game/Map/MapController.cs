@@ -164,7 +164,7 @@ namespace Assets.Scripts.Game.Map
 				lastFreeLevel = UserData.LAST_FREE_LEVEL_NUMBER + 1;
 			}
 
-			_tiles[lastFreeLevel].Obj.GetComponent<MapTileController>().Activate();
+			_tiles[lastFreeLevel].Obj.GetComponent<MapTileController>().Activate(null);
 			_tiles[lastFreeLevel].Obj.GetComponent<MapTileController>().SetColor(1);
 			LevelClickedListener(lastFreeLevel);
 		}

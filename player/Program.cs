@@ -1,0 +1,201 @@
+// The player: it does the engine player's part. It builds each scene's objects in code (Scenes),
+// runs frames, and turns typed commands into a phone's input. Commands, one a line on standard
+// input: left, right, up, down (a swipe), back (the back key), click NAME (a button), tap N (level
+// tile N on a map; tap christmas: the seasonal tile), wait SECONDS, quit. After each command it
+// runs frames until the game is idle and prints one line: scene, level, the player's board
+// coordinate, hints, the popups shown. Progress is kept in ./.playerdata.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using Assets.Scripts;
+using Assets.Scripts.Game;
+using Assets.Scripts.Game.Map;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.UI;
+using Object = UnityEngine.Object;
+
+namespace Player
+{
+    public static class Program
+    {
+        // The game is idle once nothing has moved for this long; no command runs longer than the cap.
+        private const float QuietSeconds = 2.5f;
+        private const float CapSeconds = 30f;
+
+        public static void Main()
+        {
+            Host.DataPath = Path.Combine(Directory.GetCurrentDirectory(), ".playerdata");
+            Scenes.Register();
+            Host.LoadScene("SplashScene");
+            RunUntilIdle();
+            Console.WriteLine(Status("start"));
+
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                line = line.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                {
+                    continue;
+                }
+                if (line == "quit")
+                {
+                    break;
+                }
+                var error = Do(line.Split(' ', StringSplitOptions.RemoveEmptyEntries));
+                if (error != null)
+                {
+                    Console.WriteLine("[" + line + "] " + error);
+                    continue;
+                }
+                RunUntilIdle();
+                Console.WriteLine(Status(line));
+            }
+            Host.Quit();
+        }
+
+        // Gives one command's input to the game; returns what was wrong with it, or null.
+        public static string Do(string[] words)
+        {
+            float seconds;
+            switch (words.Length == 1 ? words[0] : words[0] + " _")
+            {
+                case "left":
+                    Swipe(-1, 0);
+                    return null;
+                case "right":
+                    Swipe(1, 0);
+                    return null;
+                case "up":
+                    Swipe(0, 1);
+                    return null;
+                case "down":
+                    Swipe(0, -1);
+                    return null;
+                case "back":
+                    Host.PressKey(KeyCode.Escape);
+                    return null;
+                case "click _":
+                    return Click(words[1]);
+                case "tap _":
+                    return Tap(words[1]);
+                case "wait _":
+                    if (!float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    {
+                        return "not a number of seconds: " + words[1];
+                    }
+                    Host.Run(seconds);
+                    return null;
+            }
+            return "unknown command (left, right, up, down, back, click NAME, tap N, wait SECONDS, quit)";
+        }
+
+        // A finger's drag across the screen over a few frames.
+        private static void Swipe(int dx, int dy)
+        {
+            var from = new Vector2(Screen.width / 2f, Screen.height / 2f);
+            var step = new Vector2(dx * 100, dy * 100);
+            Host.SetTouches(new Touch { phase = TouchPhase.Began, position = from });
+            Host.Frame();
+            for (var i = 1; i <= 4; i++)
+            {
+                var phase = i < 4 ? TouchPhase.Moved : TouchPhase.Ended;
+                Host.SetTouches(new Touch { phase = phase, position = new Vector2(from.x + step.x * i, from.y + step.y * i) });
+                Host.Frame();
+            }
+        }
+
+        private static string Click(string name)
+        {
+            Scenes.Buttons.RemoveAll(b => b == null);
+            foreach (var button in Scenes.Buttons)
+            {
+                if (button.name == name && button.gameObject.activeInHierarchy && button.interactable)
+                {
+                    button.onClick.Invoke();
+                    return null;
+                }
+            }
+            return "no active button " + name;
+        }
+
+        // A tap on a map tile: the pointer is over the tile for the frame the finger lifts.
+        private static string Tap(string which)
+        {
+            var map = Object.FindObjectOfType<MapController>();
+            if (map == null || map._tiles == null)
+            {
+                return "no map shown";
+            }
+            GameObject tile = null;
+            int number;
+            if (which == "christmas")
+            {
+                tile = map.ChristmasTile.gameObject;
+            }
+            else if (int.TryParse(which, out number) && number >= 1 && number <= map._tiles.Count
+                     && map._tiles[number - 1].Obj.GetComponent<MapTileController>() != null)
+            {
+                tile = map._tiles[number - 1].Obj;
+            }
+            if (tile == null)
+            {
+                return "no level tile " + which;
+            }
+            Host.PointerTarget = tile;
+            Host.MouseDown(new Vector3(Screen.width / 2f, Screen.height / 2f, 0));
+            Host.Frame();
+            Host.PointerTarget = null;
+            return null;
+        }
+
+        // Runs frames until no scene load is pending, no tween that ends is running and the player
+        // is not walking, for QuietSeconds on end.
+        public static void RunUntilIdle()
+        {
+            float quiet = 0, ran = 0;
+            while (quiet < QuietSeconds && ran < CapSeconds)
+            {
+                Host.Frame();
+                ran += Time.unscaledDeltaTime;
+                quiet = Busy() ? 0 : quiet + Time.unscaledDeltaTime;
+            }
+        }
+
+        private static bool Busy()
+        {
+            var player = Object.FindObjectOfType<PlayerController>();
+            return Host.PendingScene != null || DOTween.TotalPlayingTweens() > 0
+                || (player != null && player.IsPlayerInAction());
+        }
+
+        public static string Status(string command)
+        {
+            var userData = Object.FindObjectOfType<UserData>();
+            var level = "-";
+            if (userData != null)
+            {
+                level = userData.IsIntroLevelPassed == 0 ? "intro"
+                    : userData.IsChristmasMap ? "christmas " + (userData.SelectedChristmasLevel + 1)
+                    : (userData.SelectedLevel + 1).ToString();
+            }
+            var at = "-";
+            var player = Object.FindObjectOfType<PlayerController>();
+            if (Host.ActiveScene == "GameScene" && player != null)
+            {
+                at = player.GetBoardCoordinates().X + "," + player.GetBoardCoordinates().Y;
+            }
+            Scenes.Popups.RemoveAll(p => p == null);
+            var shown = new List<string>();
+            foreach (var popup in Scenes.Popups)
+            {
+                if (popup.activeInHierarchy) shown.Add(popup.name);
+            }
+            return "[" + command + "] scene=" + Host.ActiveScene + " level=" + level + " at=" + at
+                + " hints=" + (userData != null ? userData.HintsAvailable.ToString() : "-")
+                + " popup=" + (shown.Count > 0 ? string.Join(",", shown) : "-");
+        }
+    }
+}

@@ -1,0 +1,121 @@
+using System;
+using Assets.Scripts.Data;
+using Assets.Scripts.Game.VO;
+using Notifications;
+using UnityEngine;
+
+namespace Assets.Scripts.Utils
+{
+    /// <summary>
+    /// The phone's services: achievements, the progress saved in the cloud (Google Play snapshots, or
+    /// iCloud on iOS) and local notifications. It persists across scenes.
+    /// </summary>
+    public class NativesController : MonoBehaviour
+    {
+        private const string VideoNotificationId = "videoAvailable";
+
+        /// <summary>
+        /// A rewarded video is due again this long after the last one was shown.
+        /// </summary>
+        private static readonly TimeSpan VideoInterval = TimeSpan.FromHours(1);
+
+        private AchievementController _achievementController;
+        private GooglePlaySaveController _googlePlaySaveController;
+        private ICloudSaveController _iCloudSaveController;
+        private UserData _userData;
+        private AnalyticsController _analyticsController;
+
+        /// <summary>
+        /// Made on first use, once the managers it finds exist.
+        /// </summary>
+        public AchievementController AchievementController
+        {
+            get
+            {
+                if (_achievementController == null)
+                {
+                    _achievementController = new AchievementController();
+                }
+                return _achievementController;
+            }
+        }
+
+        private void Awake()
+        {
+            DontDestroyOnLoad(gameObject);
+            _userData = FindObjectOfType<UserData>();
+            _analyticsController = FindObjectOfType<AnalyticsController>();
+
+            if (Application.platform == RuntimePlatform.IPhonePlayer)
+            {
+                _iCloudSaveController = gameObject.AddComponent<ICloudSaveController>();
+                _iCloudSaveController.GameSaveLoadedAction += TakeCloudProgress;
+                _iCloudSaveController.GameSaveConflictLoadedAction += TakeCloudProgress;
+            }
+            else
+            {
+                _googlePlaySaveController = gameObject.AddComponent<GooglePlaySaveController>();
+                _googlePlaySaveController.GameSaveLoadedAction += TakeCloudProgress;
+                _googlePlaySaveController.GameSaveConflictLoadedAction += TakeCloudProgress;
+            }
+        }
+
+        /// <summary>
+        /// Runs on reaching home: loads achievements and the cloud progress, and reports the local
+        /// notification that opened the game.
+        /// </summary>
+        public void Init()
+        {
+            AchievementController.LoadAchievements();
+
+            if (_iCloudSaveController != null)
+            {
+                _iCloudSaveController.Load();
+            }
+            else
+            {
+                _googlePlaySaveController.Load();
+            }
+
+            if (LocalNotifications.LaunchedBy != null)
+            {
+                _analyticsController.SendLocalNotificationIdLoadedEvent(LocalNotifications.LaunchedBy.Id);
+            }
+        }
+
+        /// <summary>
+        /// Takes the higher level of each map into UserData, then saves the merged progress back.
+        /// </summary>
+        private void TakeCloudProgress(GameDataVO cloudData)
+        {
+            if (cloudData.LastUnlockedLevel > _userData.LastLevel)
+            {
+                _userData.LastLevel = cloudData.LastUnlockedLevel;
+            }
+            if (cloudData.LastUnlockedChristmasLevel > _userData.LastChristmasLevel)
+            {
+                _userData.LastChristmasLevel = cloudData.LastUnlockedChristmasLevel;
+            }
+
+            var merged = new GameDataVO
+            {
+                LastUnlockedLevel = _userData.LastLevel,
+                LastUnlockedChristmasLevel = _userData.LastChristmasLevel
+            };
+            if (_iCloudSaveController != null)
+            {
+                _iCloudSaveController.Save(merged);
+            }
+            else
+            {
+                _googlePlaySaveController.CreateNewSnapshot(merged);
+            }
+        }
+
+        public void SetupVideoAvailableNotification()
+        {
+            LocalNotifications.Schedule(VideoNotificationId, "Free hint", "A new hint video is ready for you!",
+                _userData.IncentivizedAdShownTimestamp + VideoInterval);
+        }
+    }
+}

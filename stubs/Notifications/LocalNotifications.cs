@@ -1,0 +1,43 @@
+// Stands for the phone's local-notification service (a device plugin): scheduled notifications are
+// kept in a list, and the notification that opened the app (none by default) is set by the host.
+// Host.Reset clears both.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Notifications
+{
+    public class LocalNotification
+    {
+        public string Id;
+        public string Title;
+        public string Message;
+        public DateTime FireTime;
+    }
+
+    public static class LocalNotifications
+    {
+        public static readonly List<LocalNotification> Scheduled = new List<LocalNotification>();
+
+        // The notification the player tapped to open the app; null when the app was opened otherwise.
+        public static LocalNotification LaunchedBy;
+
+        static LocalNotifications()
+        {
+            Host.ResetHooks += () =>
+            {
+                Scheduled.Clear();
+                LaunchedBy = null;
+            };
+        }
+
+        // A notification with the same id replaces the one scheduled before, as on the phone.
+        public static LocalNotification Schedule(string id, string title, string message, DateTime fireTime)
+        {
+            Scheduled.RemoveAll(n => n.Id == id);
+            var notification = new LocalNotification {Id = id, Title = title, Message = message, FireTime = fireTime};
+            Scheduled.Add(notification);
+            return notification;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Linq;
+using Assets.Scripts;
+using Assets.Scripts.Data;
+using Assets.Scripts.Game.VO;
+using Assets.Scripts.Utils;
+using GameAnalyticsSDK;
+using Notifications;
+using SA.Common.Pattern;
+using UnityEngine;
+using Xunit;
+
+public class ServicesCloudTests
+{
+    private UserData _userData;
+
+    private NativesController StartNatives(int lastLevel, int lastChristmasLevel)
+    {
+        _userData = ServicesSetup.Make<UserData>();
+        _userData.LastLevel = lastLevel;
+        _userData.LastChristmasLevel = lastChristmasLevel;
+        ServicesSetup.Make<WizzoController>();
+        ServicesSetup.Make<AnalyticsController>();
+        return ServicesSetup.Make<NativesController>();
+    }
+
+    private static GP_SnapshotMeta[] Snapshots()
+    {
+        var manager = Singleton<GooglePlaySavedGamesManager>.Instance;
+        manager.LoadAvailableSavedGames();
+        return manager.AvailableGameSaves.ToArray();
+    }
+
+    [Fact]
+    public void InitLoadsAchievementsTakesTheHigherSnapshotLevelsAndKeepsOneSnapshot()
+    {
+        var log = ServicesSetup.Fresh();
+        var saves = Singleton<GooglePlaySavedGamesManager>.Instance;
+        saves.CreateNewSnapshot("Phone", "7", null, "7", 0);
+        saves.CreateNewSnapshot("Tablet", "{\"LastUnlockedLevel\":4,\"LastUnlockedChristmasLevel\":6}", null, "", 0);
+        var natives = StartNatives(5, 2);
+
+        natives.Init();
+        Host.Frame();
+
+        Assert.Contains("Total Achievements:16", log.ToString());
+        Assert.Equal(7, _userData.LastLevel);
+        Assert.Equal(6, _userData.LastChristmasLevel);
+        var kept = Assert.Single(Snapshots());
+        Assert.DoesNotContain(kept.Title, new[] {"Phone", "Tablet"});
+        Assert.Equal("{\"LastUnlockedLevel\":7,\"LastUnlockedChristmasLevel\":6}", kept.Description);
+    }
+
+    [Fact]
+    public void ConflictWithAnotherDevicesSaveMergesTheHigherLevels()
+    {
+        ServicesSetup.Fresh();
+        StartNatives(12, 3).Init();
+        Host.Frame();
+        var title = Assert.Single(Snapshots()).Title;
+
+        // Another device saves under the same title; this one's next save meets it.
+        Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave(title, "{\"LastUnlockedLevel\":9,\"LastUnlockedChristmasLevel\":5}");
+        UnityEngine.Object.FindObjectOfType<GooglePlaySaveController>().CreateNewSnapshot(new GameDataVO {LastUnlockedLevel = 12, LastUnlockedChristmasLevel = 3});
+        Host.Frame();
+        Host.Frame();
+
+        Assert.Equal(12, _userData.LastLevel);
+        Assert.Equal(5, _userData.LastChristmasLevel);
+        Assert.Equal("{\"LastUnlockedLevel\":12,\"LastUnlockedChristmasLevel\":5}", Assert.Single(Snapshots()).Description);
+    }
+
+    [Fact]
+    public void ICloudLoadsABareNumberAndMergesExternalChanges()
+    {
+        ServicesSetup.Fresh();
+        Application.platform = RuntimePlatform.IPhonePlayer;
+        try
+        {
+            var cloud = Singleton<iCloudManager>.Instance;
+            cloud.setString("LastUnlockLevel", "9");
+            StartNatives(4, 2).Init();
+            Assert.Equal(9, _userData.LastLevel);
+
+            cloud.ChangeExternally("LastUnlockLevel", "{\"LastUnlockedLevel\":3,\"LastUnlockedChristmasLevel\":7}");
+            Assert.Equal(9, _userData.LastLevel);
+            Assert.Equal(7, _userData.LastChristmasLevel);
+
+            iCloudData saved = null;
+            iCloudManager.OnCloudDataReceivedAction += data => saved = data;
+            cloud.requestDataForKey("LastUnlockLevel");
+            Assert.Equal("{\"LastUnlockedLevel\":9,\"LastUnlockedChristmasLevel\":7}", saved.stringValue);
+        }
+        finally
+        {
+            Application.platform = RuntimePlatform.Android;
+        }
+    }
+
+    [Fact]
+    public void VideoNotificationIsScheduledOnceAndTheOneThatOpenedTheGameIsReported()
+    {
+        ServicesSetup.Fresh();
+        var natives = StartNatives(0, 0);
+        var shown = new DateTime(2024, 1, 1, 12, 0, 0);
+        _userData.IncentivizedAdShownTimestamp = shown;
+
+        natives.SetupVideoAvailableNotification();
+        natives.SetupVideoAvailableNotification();
+        Assert.Equal(shown.AddHours(1), Assert.Single(LocalNotifications.Scheduled).FireTime);
+
+        LocalNotifications.LaunchedBy = LocalNotifications.Scheduled[0];
+        natives.Init();
+        LocalNotifications.LaunchedBy = null;
+        Assert.Contains("notification:local:videoAvailable", GameAnalytics.Events);
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using System.IO;
+using GameAnalyticsSDK;
+using Notifications;
+using UnityEngine;
+
+// Shared start of the Services tests: a clean engine, PlayerPrefs in a fresh folder, and standard
+// output (where Debug.Log and the phone's Java calls go) kept for the checks.
+internal static class ServicesSetup
+{
+    public static StringWriter Fresh()
+    {
+        Host.Reset();
+        Host.DataPath = Path.Combine(Path.GetTempPath(), "services-" + Guid.NewGuid());
+        GameAnalytics.Events.Clear();
+        LocalNotifications.Scheduled.Clear();
+        LocalNotifications.LaunchedBy = null;
+        var log = new StringWriter();
+        Console.SetOut(log);
+        return log;
+    }
+
+    public static T Make<T>() where T : Component
+    {
+        return new GameObject(typeof(T).Name).AddComponent<T>();
+    }
+}
