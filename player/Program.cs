@@ -151,24 +151,28 @@ namespace Player
             return null;
         }
 
-        // Runs frames until no scene load is pending, no tween that ends is running and the player
-        // is not walking, for QuietSeconds on end.
+        // Runs frames until, for QuietSeconds on end, no scene has loaded or waits to load, no tween
+        // that ends is running, the player is not walking and the loading overlay is hidden (or a
+        // popup waits for the player).
         public static void RunUntilIdle()
         {
             float quiet = 0, ran = 0;
             while (quiet < QuietSeconds && ran < CapSeconds)
             {
+                var scene = Host.ActiveScene;
                 Host.Frame();
                 ran += Time.unscaledDeltaTime;
-                quiet = Busy() ? 0 : quiet + Time.unscaledDeltaTime;
+                quiet = Busy() || scene != Host.ActiveScene ? 0 : quiet + Time.unscaledDeltaTime;
             }
         }
 
         private static bool Busy()
         {
             var player = Object.FindObjectOfType<PlayerController>();
+            var popups = Object.FindObjectOfType<PopupManager>();
             return Host.PendingScene != null || DOTween.TotalPlayingTweens() > 0
-                || (player != null && player.IsPlayerInAction());
+                || (player != null && player.IsPlayerInAction())
+                || (popups != null && popups.LoadingScene.activeSelf && !popups.IsPopupShown());
         }
 
         public static string Status(string command)

@@ -64,9 +64,17 @@ namespace Player
             var canvas = UI("PopupManager", null);
             canvas.AddComponent<Canvas>();
             var manager = canvas.AddComponent<PopupManager>();
-            var processing = UI("ProcessingScreen", canvas, false);
-            processing.AddComponent<ProcessingScreenController>();
-            // TODO: wire PopupManager's popups and loading overlay (from notes/LEVELS.md).
+            manager.LoadingScene = Hidden("LoadingScene", canvas);
+            manager.LoadingTitle = UI("LoadingTitle", manager.LoadingScene).AddComponent<Text>();
+            manager.PremiumPopup = Hidden("PremiumPopup", canvas);
+            manager.BuyPremiumButton = MakeButton("BuyPremiumButton", manager.PremiumPopup, null);
+            manager.ClosePremiumButton = MakeButton("ClosePremiumButton", manager.PremiumPopup, null);
+            manager.CrossPromoPopup = Hidden("CrossPromoPopup", canvas);
+            manager.CrossPromoButton = MakeButton("CrossPromoButton", manager.CrossPromoPopup, null);
+            manager.CloseCrossPromoButton = MakeButton("CloseCrossPromoButton", manager.CrossPromoPopup, null);
+            manager.ChristmasPopup = Hidden("ChristmasPopup", canvas);
+            manager.ChristmasPackButton = MakeButton("ChristmasPackButton", manager.ChristmasPopup, null);
+            UI("ProcessingScreen", canvas).AddComponent<ProcessingScreenController>();
         }
 
         private static void BuildIntroMovie()
@@ -112,7 +120,7 @@ namespace Player
             map.TilePrefab = MapTile(true);
             map.ExitTilePrefab = ExitTile<MapExitTileController>();
             map.TeleportParticle = Particle("TeleportParticle");
-            map.LevelMap = Resources.Load<TextAsset>(levelMap);
+            map.LevelMap = Resources.Load<TextAsset>("Levels/" + levelMap);
             map.Player = PlayerObject();
             for (var i = 0; i < map.Posters.Length; i++)
             {
@@ -349,11 +357,17 @@ namespace Player
             return glow;
         }
 
-        // A hidden popup whose Button fields each get a button named after the field.
-        private static T Popup<T>(string name, GameObject parent) where T : MonoBehaviour
+        private static GameObject Hidden(string name, GameObject parent)
         {
             var go = UI(name, parent, false);
             Popups.Add(go);
+            return go;
+        }
+
+        // A hidden popup whose Button fields each get a button named after the field.
+        private static T Popup<T>(string name, GameObject parent) where T : MonoBehaviour
+        {
+            var go = Hidden(name, parent);
             var popup = go.AddComponent<T>();
             foreach (var f in typeof(T).GetFields())
             {

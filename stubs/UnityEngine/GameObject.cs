@@ -156,13 +156,5 @@ namespace UnityEngine
                 if (Host.building == 0 && activeInHierarchy && !IsAsset) Host.WakeTree(this);
             }
         }
-
-        public void SendMessage(string methodName)
-        {
-            foreach (var c in components.ToArray())
-            {
-                if (c is MonoBehaviour) Host.Send(c, methodName);
-            }
-        }
     }
 }

@@ -27,7 +27,7 @@ namespace UnityEngine
         internal static int building;
         internal static AsyncOperation pendingLoad;
         private static readonly Dictionary<string, Action> Scenes = new Dictionary<string, Action>();
-        private static readonly Dictionary<string, MethodInfo> Methods = new Dictionary<string, MethodInfo>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> Methods = new Dictionary<(Type, string, int), MethodInfo>();
         private static readonly HashSet<KeyCode> PendingKeys = new HashSet<KeyCode>();
         private static Touch[] _pendingTouches;
         private static Vector3? _pendingMouse;
@@ -261,7 +261,7 @@ namespace UnityEngine
         // Calls a message method at any visibility, declared on the type or a base class.
         internal static object Send(Component target, string message, params object[] args)
         {
-            var key = target.GetType().FullName + "." + message + "/" + args.Length;
+            var key = (target.GetType(), message, args.Length);
             MethodInfo method;
             if (!Methods.TryGetValue(key, out method))
             {
@@ -403,13 +403,8 @@ namespace UnityEngine
             foreach (var c in coroutines.ToArray())
             {
                 if (c.done || c.owner.destroyed || (c.waitFor is WaitForEndOfFrame) != endOfFrame) continue;
-                var other = c.waitFor as Coroutine;
-                var operation = c.waitFor as AsyncOperation;
-                bool due = endOfFrame ? true
-                    : c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt - Epsilon
-                    : other != null ? other.done
-                    : operation != null ? operation.isDone
-                    : c.yieldFrame < FrameCount;
+                bool due = endOfFrame
+                    || (c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt - Epsilon : c.yieldFrame < FrameCount);
                 if (due) Step(c);
             }
             coroutines.RemoveAll(c => c.done || c.owner.destroyed);
@@ -482,7 +477,6 @@ namespace UnityEngine
             ProcessDestroys();
             ActiveScene = operation.sceneName;
             Build(build);
-            operation.isDone = true;
         }
     }
 }

@@ -55,7 +55,6 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
         Escape = 27,
         UpArrow = 273,
         DownArrow = 274,

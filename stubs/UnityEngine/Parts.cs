@@ -53,16 +53,6 @@ namespace UnityEngine
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
 
-        public Material()
-        {
-        }
-
-        public Material(Material source)
-        {
-            name = source.name;
-            foreach (var pair in source._properties) _properties[pair.Key] = pair.Value;
-        }
-
         public Texture GetTexture(string propertyName)
         {
             object value;
@@ -72,12 +62,6 @@ namespace UnityEngine
         public void SetTexture(string propertyName, Texture value)
         {
             _properties[propertyName] = value;
-        }
-
-        public float GetFloat(string propertyName)
-        {
-            object value;
-            return _properties.TryGetValue(propertyName, out value) ? (float)value : 0;
         }
 
         public void SetFloat(string propertyName, float value)
@@ -287,11 +271,7 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        English = 10,
-        French = 14,
-        German = 15,
-        Russian = 30,
-        Spanish = 34
+        English = 10
     }
 
     public enum RuntimePlatform
@@ -308,7 +288,8 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static bool isDebugBuild = true;
+        // A build as shipped, not a development build.
+        public static bool isDebugBuild = false;
 
         public static void Log(object message)
         {

@@ -58,11 +58,6 @@ namespace UnityEngine
             Data.Ints[key] = value;
         }
 
-        public static string GetString(string key)
-        {
-            return GetString(key, "");
-        }
-
         public static string GetString(string key, string defaultValue)
         {
             string value;
@@ -73,11 +68,6 @@ namespace UnityEngine
         {
             Data.Ints.Remove(key);
             Data.Strings[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Data.Ints.ContainsKey(key) || Data.Strings.ContainsKey(key);
         }
 
         public static void Save()

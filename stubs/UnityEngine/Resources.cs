@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (plain: state, frames, messages; nothing drawn).
-// Resources: Resources/<path>.json or .txt beside the program is a TextAsset; otherwise a blank
+// Resources: Resources/<path>.json, .txt or .csv beside the program is a TextAsset; otherwise a blank
 // GameObject named after the path stands for the missing art.
 using System;
 using System.Collections.Generic;
@@ -16,9 +16,11 @@ namespace UnityEngine
             Object found;
             if (loaded.TryGetValue(path, out found) && found != null) return found;
             var file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
-            if (File.Exists(file + ".json")) found = new TextAsset(File.ReadAllText(file + ".json"));
-            else if (File.Exists(file + ".txt")) found = new TextAsset(File.ReadAllText(file + ".txt"));
-            else
+            foreach (var extension in new[] { ".json", ".txt", ".csv" })
+            {
+                if (found == null && File.Exists(file + extension)) found = new TextAsset(File.ReadAllText(file + extension));
+            }
+            if (found == null)
             {
                 var art = new GameObject();
                 art.asset = true;

@@ -22,7 +22,5 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal string sceneName;
-
-        public bool isDone { get; internal set; }
     }
 }

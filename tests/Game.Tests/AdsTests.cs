@@ -89,12 +89,14 @@ public class AdsTests
         }
         Assert.Equal(0, _closed);
 
+        // The sixth restart finds no ad loaded (the third used it up): that request only fetches.
         _userData.SelectedLevel = 4;
-        for (int restart = 1; restart <= 6; restart++)
+        var closed = new[] {0, 0, 1, 1, 1, 1, 1, 1, 2};
+        for (int restart = 1; restart <= 9; restart++)
         {
             _ads.ShowRestartLevelInterstitialAd();
             Host.Run(3);
-            Assert.Equal(restart / 3, _closed);
+            Assert.Equal(closed[restart - 1], _closed);
         }
     }
 

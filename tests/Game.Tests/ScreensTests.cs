@@ -69,7 +69,8 @@ public class ScreensTests
         // Callers subscribe at every showing, so a hidden popup drops its subscribers.
         end.gameObject.SetActive(false);
         end.gameObject.SetActive(true);
-        end.NextListener += () => log = "once";
+        log = "";
+        end.NextListener += () => log += "once";
         end.NextButton.onClick.Invoke();
         Assert.Equal("once", log);
     }
