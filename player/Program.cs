@@ -107,12 +107,17 @@ namespace Player
             }
         }
 
+        // A popup or the loading overlay covers the screen: only the buttons on a shown popup are
+        // within reach then.
         private static string Click(string name)
         {
             Scenes.Buttons.RemoveAll(b => b == null);
+            Scenes.Popups.RemoveAll(p => p == null);
+            var covered = Scenes.Popups.Exists(p => p.activeInHierarchy);
             foreach (var button in Scenes.Buttons)
             {
-                if (button.name == name && button.gameObject.activeInHierarchy && button.interactable)
+                if (button.name == name && button.gameObject.activeInHierarchy && button.interactable
+                    && (!covered || Scenes.Popups.Exists(p => p.activeInHierarchy && button.transform.IsChildOf(p.transform))))
                 {
                     button.onClick.Invoke();
                     return null;

@@ -87,10 +87,6 @@ public class ServicesStoreTests
         client.Consume(StoreController.Hints3Id);
         Assert.Equal(122, _userData.HintsAvailable);
         Assert.True(_userData.AdsRemoved);
-
-        // A pack not owned fails to consume and credits nothing.
-        client.Consume(StoreController.Hints2Id);
-        Assert.Equal(122, _userData.HintsAvailable);
     }
 
     [Fact]

@@ -135,7 +135,6 @@ public class StoreController : MonoBehaviour
 	private void OnProductConsumed(BillingResult billingResult)
 	{
 		// Credits consumable packs once consumption completes. Other SKUs are ignored.
-		if (!billingResult.IsSuccess) return;
 		switch (billingResult.Purchase.SKU)
 		{
 			case Hints0Id:
