@@ -13,7 +13,6 @@ using Assets.Scripts.Game;
 using Assets.Scripts.Game.Map;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 namespace Player
@@ -117,13 +116,22 @@ namespace Player
             foreach (var button in Scenes.Buttons)
             {
                 if (button.name == name && button.gameObject.activeInHierarchy && button.interactable
-                    && (!covered || Scenes.Popups.Exists(p => p.activeInHierarchy && button.transform.IsChildOf(p.transform))))
+                    && (!covered || OnShownPopup(button.transform)))
                 {
                     button.onClick.Invoke();
                     return null;
                 }
             }
             return "no active button " + name;
+        }
+
+        private static bool OnShownPopup(Transform t)
+        {
+            for (; t != null; t = t.parent)
+            {
+                if (Scenes.Popups.Contains(t.gameObject) && t.gameObject.activeSelf) return true;
+            }
+            return false;
         }
 
         // A tap on a map tile: the pointer is over the tile for the frame the finger lifts.

@@ -2,7 +2,6 @@
 // references that the scenes' scripts look up or bind. Art, sounds and materials are blank
 // placeholders; popups start hidden; buttons get the handlers the scene would wire (the popups
 // wire their own). Prefab templates are marked as assets.
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Assets.Scripts;
@@ -96,7 +95,7 @@ namespace Player
             promo.buttonTransform = (RectTransform)sticker.transform;
             promo.promoImage = UI("PromoImage", sticker).AddComponent<Image>();
             promo.promoOverlayImage = UI("PromoOverlayImage", sticker).AddComponent<Image>();
-            MakeButton("CrossPromoButton", sticker, promo.ShowCrossPromoPopup);
+            MakeButton("CrossPromoSticker", sticker, promo.ShowCrossPromoPopup);
         }
 
         // The level select: tiles along the map's solution chain, the player standing on the
@@ -117,6 +116,8 @@ namespace Player
             var mapGo = Make("MapController");
             var map = mapGo.AddComponent<T>();
             map.ChristmasTile = christmasTile.GetComponent<MapTileController>();
+            // No level of its own: the teleport to it starts none.
+            map.ChristmasTile.LevelNumber = -1;
             map.TilePrefab = MapTile(true);
             map.ExitTilePrefab = ExitTile<MapExitTileController>();
             map.TeleportParticle = Particle("TeleportParticle");
@@ -230,9 +231,7 @@ namespace Player
 
         private static Camera Camera()
         {
-            var camera = Make("Main Camera").AddComponent<Camera>();
-            camera.transform.position = new Vector3(0, 10, -10);
-            return camera;
+            return Make("Main Camera").AddComponent<Camera>();
         }
 
         // The walking robot: its animator on the model, the hand the picker goes to.
@@ -271,7 +270,6 @@ namespace Player
             tile.YellowColorBall = Ball("YellowColorBall");
             tile.HintPrefab = Asset(Make("Hint"));
             tile.ColorPickerPlaceholder = Make("ColorPickerPlaceholder", go).transform;
-            tile.HintMaterial = new Material();
             tile.RectMesh = new Mesh();
             tile.CircleMesh = new Mesh();
             tile.NormalMesh = new Mesh();
@@ -321,10 +319,6 @@ namespace Player
             tile.AlternativeColumnMaterial = new Material();
             tile.MainDeactivatedMaterial = new Material();
             tile.AlternativeDeactivatedMaterial = new Material();
-            for (var i = 0; i < tile.Colors.Length; i++)
-            {
-                tile.Colors[i] = Color.white;
-            }
             return asset ? Asset(go) : go;
         }
 
