@@ -1,6 +1,4 @@
-using System.IO;
 using Assets.Scripts;
-using Player;
 using UnityEngine;
 using Xunit;
 
@@ -11,20 +9,12 @@ public class PlayerStartTests
     [Fact]
     public void FirstRunReachesHomeAndWinsTheIntroLevel()
     {
-        Host.Reset();
-        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
-        Scenes.Register();
-        Host.LoadScene("SplashScene");
-        Program.RunUntilIdle();
+        var userData = Play.Start();
         Assert.Equal("IntroScene", Host.ActiveScene);
 
-        foreach (var command in new[] { "click PlayButton", "right", "right", "up", "up", "up", "left", "left", "left", "down" })
-        {
-            Assert.Null(Program.Do(command.Split(' ')));
-            Program.RunUntilIdle();
-        }
+        Play.Do("click PlayButton", "right", "right", "up", "up", "up", "left", "left", "left", "down");
 
-        Assert.Equal(1, Object.FindObjectOfType<UserData>().IsIntroLevelPassed);
+        Assert.Equal(1, userData.IsIntroLevelPassed);
         Assert.Equal("MapScene", Host.ActiveScene);
         Assert.Empty(Host.Errors);
     }
