@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine (plain: state, frames, messages; nothing drawn).
 // Host: not part of Unity's API. It does the engine player's part for the player/ program and the
-// tests: scenes, frames, messages, coroutines, input. See notes/HOST_API.md.
+// tests: scenes, frames, messages, coroutines, input.
 using System;
 using System.Collections;
 using System.Collections.Generic;
