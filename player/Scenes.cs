@@ -93,6 +93,8 @@ namespace Player
             var sticker = UI("CrossPromo", canvas);
             var promo = sticker.AddComponent<CrossPromoController>();
             promo.buttonTransform = (RectTransform)sticker.transform;
+            // The sticker waits below the screen's edge until it slides in.
+            promo.buttonTransform.anchoredPosition = new Vector2(0, -200);
             promo.promoImage = UI("PromoImage", sticker).AddComponent<Image>();
             promo.promoOverlayImage = UI("PromoOverlayImage", sticker).AddComponent<Image>();
             MakeButton("CrossPromoSticker", sticker, promo.ShowCrossPromoPopup);
@@ -319,6 +321,8 @@ namespace Player
             tile.AlternativeColumnMaterial = new Material();
             tile.MainDeactivatedMaterial = new Material();
             tile.AlternativeDeactivatedMaterial = new Material();
+            // The label's colour per band of 20 levels; the last one is for locked levels.
+            tile.Colors = new[] { Color.white, Color.red, Color.green, Color.yellow, new Color(0, 0, 1), new Color(0.5f, 0.5f, 0.5f) };
             return asset ? Asset(go) : go;
         }
 

@@ -212,6 +212,8 @@ namespace UnityEngine
             Time.timeScale = 1;
             ActiveScene = null;
             AudioListener.pause = false;
+            Application.systemLanguage = SystemLanguage.English;
+            Application.platform = RuntimePlatform.Android;
             PlayerPrefs.Clear(false);
             Errors.Clear();
             if (ResetHooks != null) ResetHooks();

@@ -271,7 +271,10 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        English = 10
+        English = 10,
+        French = 14,
+        German = 15,
+        Spanish = 34
     }
 
     public enum RuntimePlatform

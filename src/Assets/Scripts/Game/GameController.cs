@@ -793,6 +793,8 @@ namespace Assets.Scripts.Game
             GesturesController.BackButtonListener -= BackToLevelSelectScene;
 
             _userData.HintsUpdated -= HintsUpdated;
+            _userData.InterstitialClosedListener -= InterstitialClosedListener;
+            _userData.LevelFailedListener -= CheckForCrossPromo;
 
             _playerController.PlayerMoveListener -= PlayerMovedListener;
             _playerController.LoseAnimationCompleteListener -= RestartListener;
