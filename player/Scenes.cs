@@ -322,7 +322,7 @@ namespace Player
             tile.MainDeactivatedMaterial = new Material();
             tile.AlternativeDeactivatedMaterial = new Material();
             // The label's colour per band of 20 levels; the last one is for locked levels.
-            tile.Colors = new[] { Color.white, Color.red, Color.green, Color.yellow, new Color(0, 0, 1), new Color(0.5f, 0.5f, 0.5f) };
+            tile.Colors = new[] { Color.green, Color.yellow, Color.red, new Color(0, 1, 1), new Color(0, 0, 1), new Color(0.5f, 0.5f, 0.5f) };
             return asset ? Asset(go) : go;
         }
 

@@ -58,7 +58,6 @@ public class HomeMapTests
         Host.Quit();
         Launch(dataPath, SystemLanguage.German);
         Assert.Equal("English", LocalizationManager.CurrentLanguage);
-        Application.systemLanguage = SystemLanguage.English;
         Assert.Empty(Host.Errors);
     }
 
