@@ -7,8 +7,14 @@ using Xunit;
 using Object = UnityEngine.Object;
 
 // The first commit's small components doing their jobs through the stand-ins.
-public class ComponentsTests : EngineTest
+public class ComponentsTests
 {
+    public ComponentsTests()
+    {
+        Host.Reset();
+        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+    }
+
     private static GameObject Block(Component parent, string name, float y)
     {
         var block = new GameObject(name);
