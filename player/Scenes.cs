@@ -86,7 +86,6 @@ namespace Player
         private static void BuildIntro()
         {
             var canvas = UI("Canvas", null);
-            canvas.AddComponent<Canvas>();
             var intro = canvas.AddComponent<IntroController>();
             intro.PlayButton = MakeButton("PlayButton", canvas, null);
 
@@ -107,12 +106,10 @@ namespace Player
             Camera();
             var light = Make("Directional Light").AddComponent<Light>();
             var canvas = UI("Canvas", null);
-            canvas.AddComponent<Canvas>();
             var background = UI("Background", canvas).AddComponent<Image>();
             var levels = Make("LevelContainer");
             var posters = Make("PosterContainer");
             var christmasTile = MapTile(false);
-            christmasTile.name = "ChristmasTile";
             christmasTile.transform.SetParent(levels.transform, false);
 
             var mapGo = Make("MapController");
@@ -151,7 +148,6 @@ namespace Player
             var light = Make("Directional Light").AddComponent<Light>();
             var fog = Make("FogImage").AddComponent<SpriteRenderer>();
             var canvas = UI("Canvas", null);
-            canvas.AddComponent<Canvas>();
             var background = UI("Background", canvas).AddComponent<Image>();
 
             var boardGo = Make("BoardController");
@@ -159,7 +155,7 @@ namespace Player
             var board = boardGo.AddComponent<BoardController>();
             board.TileGameObject = BoardTile();
             board.ExitTileGameObject = ExitTile<ExitTileController>();
-            board.HintParticle = Asset(Particle("HintParticle"));
+            board.HintParticle = Asset(Make("HintParticle"));
             board.TileDownSound = new AudioClip();
             board.ExitLiftSound = new AudioClip();
             board.ShootShaibaSound = new AudioClip();

@@ -1,5 +1,6 @@
 // Stands for the DOTween tween library (DG.Tweening): the shortcut tweens on Unity components and
 // DOKill. Each reads its start value when its delay is over.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -10,11 +11,7 @@ namespace DG.Tweening
 	{
 		public static Tweener DOMove(this Transform target, Vector3 endValue, float duration)
 		{
-			return new Tweener(target, duration, () =>
-			{
-				Vector3 start = target.position;
-				return p => target.position = start + (endValue - start) * p;
-			});
+			return To(target, duration, () => target.position, endValue, v => target.position = v);
 		}
 
 		public static Tweener DOMoveX(this Transform target, float endValue, float duration)
@@ -34,11 +31,7 @@ namespace DG.Tweening
 
 		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration)
 		{
-			return new Tweener(target, duration, () =>
-			{
-				Vector3 start = target.localPosition;
-				return p => target.localPosition = start + (endValue - start) * p;
-			});
+			return To(target, duration, () => target.localPosition, endValue, v => target.localPosition = v);
 		}
 
 		public static Tweener DOLocalMoveX(this Transform target, float endValue, float duration)
@@ -67,12 +60,7 @@ namespace DG.Tweening
 
 		public static Tweener DOScale(this Transform target, float endValue, float duration)
 		{
-			return new Tweener(target, duration, () =>
-			{
-				Vector3 start = target.localScale;
-				Vector3 end = new Vector3(endValue, endValue, endValue);
-				return p => target.localScale = start + (end - start) * p;
-			});
+			return To(target, duration, () => target.localScale, new Vector3(endValue, endValue, endValue), v => target.localScale = v);
 		}
 
 		/// <summary>
@@ -109,48 +97,29 @@ namespace DG.Tweening
 			});
 		}
 
-		public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration, bool snapping = false)
+		public static Tweener DOAnchorPos(this RectTransform target, Vector2 endValue, float duration)
 		{
-			return new Tweener(target, duration, () =>
-			{
-				Vector2 start = target.anchoredPosition;
-				return p =>
-				{
-					Vector2 v = new Vector2(start.x + (endValue.x - start.x) * p, start.y + (endValue.y - start.y) * p);
-					target.anchoredPosition = snapping ? new Vector2(Mathf.Round(v.x), Mathf.Round(v.y)) : v;
-				};
-			});
+			return To(target, duration, () => target.anchoredPosition, endValue, v => target.anchoredPosition = v);
 		}
 
+		// The game never asks for snapping.
 		public static Tweener DOAnchorPosY(this RectTransform target, float endValue, float duration, bool snapping)
 		{
-			return new Tweener(target, duration, () =>
+			return To(target, duration, () => target.anchoredPosition.y, endValue, y =>
 			{
-				float start = target.anchoredPosition.y;
-				return p =>
-				{
-					Vector2 v = target.anchoredPosition;
-					v.y = start + (endValue - start) * p;
-					if (snapping)
-					{
-						v.y = Mathf.Round(v.y);
-					}
-					target.anchoredPosition = v;
-				};
+				Vector2 v = target.anchoredPosition;
+				v.y = y;
+				target.anchoredPosition = v;
 			});
 		}
 
 		public static Tweener DOFade(this Image target, float endValue, float duration)
 		{
-			return new Tweener(target, duration, () =>
+			return To(target, duration, () => target.color.a, endValue, a =>
 			{
-				float start = target.color.a;
-				return p =>
-				{
-					Color c = target.color;
-					c.a = start + (endValue - start) * p;
-					target.color = c;
-				};
+				Color c = target.color;
+				c.a = a;
+				target.color = c;
 			});
 		}
 
@@ -168,22 +137,37 @@ namespace DG.Tweening
 		/// </summary>
 		private static Tweener DOAxis(Transform target, float duration, bool local, int axis, float endValue)
 		{
+			return To(target, duration, () => (local ? target.localPosition : target.position)[axis], endValue, x =>
+			{
+				Vector3 v = local ? target.localPosition : target.position;
+				v[axis] = x;
+				if (local)
+				{
+					target.localPosition = v;
+				}
+				else
+				{
+					target.position = v;
+				}
+			});
+		}
+
+		// Sets the value between the start (read when the delay is over) and the end by the eased progress.
+		private static Tweener To(Component target, float duration, Func<Vector3> get, Vector3 endValue, Action<Vector3> set)
+		{
 			return new Tweener(target, duration, () =>
 			{
-				float start = (local ? target.localPosition : target.position)[axis];
-				return p =>
-				{
-					Vector3 v = local ? target.localPosition : target.position;
-					v[axis] = start + (endValue - start) * p;
-					if (local)
-					{
-						target.localPosition = v;
-					}
-					else
-					{
-						target.position = v;
-					}
-				};
+				Vector3 start = get();
+				return p => set(start + (endValue - start) * p);
+			});
+		}
+
+		private static Tweener To(Component target, float duration, Func<float> get, float endValue, Action<float> set)
+		{
+			return new Tweener(target, duration, () =>
+			{
+				float start = get();
+				return p => set(start + (endValue - start) * p);
 			});
 		}
 	}

@@ -10,8 +10,6 @@ namespace Notifications
     public class LocalNotification
     {
         public string Id;
-        public string Title;
-        public string Message;
         public DateTime FireTime;
     }
 
@@ -32,12 +30,10 @@ namespace Notifications
         }
 
         // A notification with the same id replaces the one scheduled before, as on the phone.
-        public static LocalNotification Schedule(string id, string title, string message, DateTime fireTime)
+        public static void Schedule(string id, string title, string message, DateTime fireTime)
         {
             Scheduled.RemoveAll(n => n.Id == id);
-            var notification = new LocalNotification {Id = id, Title = title, Message = message, FireTime = fireTime};
-            Scheduled.Add(notification);
-            return notification;
+            Scheduled.Add(new LocalNotification {Id = id, FireTime = fireTime});
         }
     }
 }

@@ -43,25 +43,6 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        internal bool enabledValue = true;
-
-        public bool enabled
-        {
-            get { return enabledValue; }
-            set
-            {
-                if (enabledValue == value) return;
-                enabledValue = value;
-                var mb = this as MonoBehaviour;
-                if (mb == null || !mb.awoken || destroyed || !go.activeInHierarchy) return;
-                if (value) Host.Wake(mb);
-                else if (mb.enabledState)
-                {
-                    mb.enabledState = false;
-                    Host.Send(mb, "OnDisable");
-                }
-            }
-        }
     }
 
     public class MonoBehaviour : Behaviour
@@ -100,11 +81,7 @@ namespace UnityEngine
         }
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal string methodName;
@@ -115,7 +92,7 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 
@@ -125,7 +102,7 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction
+    public sealed class WaitForEndOfFrame
     {
     }
 }

@@ -93,29 +93,19 @@ namespace UnityEngine
 
         public T AddComponent<T>() where T : Component
         {
-            return (T)AddComponent(typeof(T));
-        }
-
-        public Component AddComponent(Type type)
-        {
-            if (type == typeof(RectTransform) && _transform is RectTransform) return _transform;
-            var c = (Component)Activator.CreateInstance(type, true);
+            if (typeof(T) == typeof(RectTransform) && _transform is RectTransform) return (T)(Component)_transform;
+            var c = (T)Activator.CreateInstance(typeof(T), true);
             Attach(c, true);
             return c;
         }
 
         public T GetComponent<T>()
         {
-            return (T)(object)GetComponent(typeof(T));
-        }
-
-        public Component GetComponent(Type type)
-        {
             foreach (var c in components)
             {
-                if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+                if (!c.destroyed && c is T) return (T)(object)c;
             }
-            return null;
+            return default(T);
         }
 
         public T GetComponentInChildren<T>()

@@ -33,12 +33,10 @@ namespace UnityEngine
         private static Vector3? _pendingMouse;
         private static string _dataPath = Path.Combine(AppContext.BaseDirectory, "SaveData");
         private static double _time, _unscaledTime;
+        private static int _frameCount;
 
         // Raised by Reset, so stand-ins with their own state (DOTween) can clear it.
         public static event Action ResetHooks;
-
-        // Called at the end of each frame, after the end-of-frame coroutines.
-        public static readonly List<Action> OnFrameEnd = new List<Action>();
 
         // Exceptions thrown by messages, coroutines and invokes; each is also written to standard error.
         public static readonly List<Exception> Errors = new List<Exception>();
@@ -46,7 +44,6 @@ namespace UnityEngine
         // What Physics.Raycast hits and what gets OnMouseUp on a MouseDown frame; null is nothing.
         public static GameObject PointerTarget;
 
-        public static int FrameCount { get; private set; }
         public static string ActiveScene { get; private set; }
 
         public static string PendingScene
@@ -136,12 +133,12 @@ namespace UnityEngine
 
         public static void Frame()
         {
-            FrameCount++;
+            _frameCount++;
             Time.unscaledDeltaTime = Time.FrameLength;
             Time.deltaTime = Time.FrameLength * Time.timeScale;
             _unscaledTime += Time.unscaledDeltaTime;
             _time += Time.deltaTime;
-            Time.unscaledTime = (float)_unscaledTime;
+            Time.realtimeSinceStartup = (float)_unscaledTime;
             Time.time = (float)_time;
 
             Input.keysDown.UnionWith(PendingKeys);
@@ -174,7 +171,6 @@ namespace UnityEngine
             }
             Each("OnGUI");
             RunCoroutines(true);
-            foreach (var hook in OnFrameEnd.ToArray()) hook();
             ProcessDestroys();
             if (pendingLoad != null) Load();
 
@@ -206,9 +202,9 @@ namespace UnityEngine
             Input.mouseDown = false;
             Input.mousePosition = Vector3.zero;
             PointerTarget = null;
-            FrameCount = 0;
+            _frameCount = 0;
             _time = _unscaledTime = 0;
-            Time.time = Time.unscaledTime = Time.deltaTime = Time.unscaledDeltaTime = 0;
+            Time.time = Time.realtimeSinceStartup = Time.deltaTime = Time.unscaledDeltaTime = 0;
             Time.timeScale = 1;
             ActiveScene = null;
             AudioListener.pause = false;
@@ -221,7 +217,7 @@ namespace UnityEngine
 
         private static bool Live(MonoBehaviour mb)
         {
-            return mb.awoken && !mb.destroyed && mb.enabledValue && mb.go.activeInHierarchy && !mb.go.IsAsset;
+            return mb.awoken && !mb.destroyed && mb.go.activeInHierarchy && !mb.go.IsAsset;
         }
 
         private static void RunStarts()
@@ -302,7 +298,7 @@ namespace UnityEngine
                 mb.awoken = true;
                 Send(mb, "Awake");
             }
-            if (mb.enabledValue && !mb.enabledState && !mb.destroyed && mb.go.activeInHierarchy)
+            if (!mb.enabledState && !mb.destroyed && mb.go.activeInHierarchy)
             {
                 mb.enabledState = true;
                 Send(mb, "OnEnable");
@@ -393,7 +389,7 @@ namespace UnityEngine
                     continue;
                 }
                 c.waitFor = top.Current;
-                c.yieldFrame = FrameCount;
+                c.yieldFrame = _frameCount;
                 var wait = c.waitFor as WaitForSeconds;
                 if (wait != null) c.resumeAt = Time.time + wait.seconds;
                 return;
@@ -406,7 +402,7 @@ namespace UnityEngine
             {
                 if (c.done || c.owner.destroyed || (c.waitFor is WaitForEndOfFrame) != endOfFrame) continue;
                 bool due = endOfFrame
-                    || (c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt - Epsilon : c.yieldFrame < FrameCount);
+                    || (c.waitFor is WaitForSeconds ? Time.time >= c.resumeAt - Epsilon : c.yieldFrame < _frameCount);
                 if (due) Step(c);
             }
             coroutines.RemoveAll(c => c.done || c.owner.destroyed);

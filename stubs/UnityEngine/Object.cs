@@ -64,12 +64,11 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
-            var clone = (T)Cloner.Clone(original, c =>
+            return (T)Cloner.Clone(original, c =>
             {
                 c.transform.position = position;
                 c.transform.rotation = rotation;
             });
-            return clone;
         }
 
         public static void Destroy(Object obj)
@@ -87,18 +86,13 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            return (T)FindObjectOfType(typeof(T));
-        }
-
-        public static Object FindObjectOfType(Type type)
-        {
             foreach (var go in Host.objects.ToArray())
             {
                 if (go.destroyed || go.IsAsset || !go.activeInHierarchy) continue;
-                if (type.IsInstanceOfType(go)) return go;
+                if (go is T) return (T)(Object)go;
                 foreach (var c in go.components)
                 {
-                    if (!c.destroyed && type.IsInstanceOfType(c)) return c;
+                    if (!c.destroyed && c is T) return (T)(Object)c;
                 }
             }
             return null;
@@ -176,8 +170,6 @@ namespace UnityEngine
 
         private static void CopyFields(Component from, Component to, Dictionary<Object, Object> map)
         {
-            var behaviour = from as Behaviour;
-            if (behaviour != null) ((Behaviour)to).enabledValue = behaviour.enabledValue;
             foreach (var f in Fields(from.GetType(), false))
             {
                 f.SetValue(to, Remap(f.GetValue(from), map));

@@ -29,7 +29,7 @@ namespace UnityEngine
 
         public Ray ScreenPointToRay(Vector3 position)
         {
-            return new Ray(transform.position, transform.rotation * Vector3.forward);
+            return new Ray { origin = transform.position };
         }
     }
 
@@ -72,16 +72,12 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; protected set; }
-        public int height { get; protected set; }
     }
 
     public sealed class Texture2D : Texture
     {
         public Texture2D(int width, int height, TextureFormat format, bool mipChain)
         {
-            this.width = width;
-            this.height = height;
         }
 
         public void ReadPixels(Rect source, int destX, int destY)
@@ -104,8 +100,6 @@ namespace UnityEngine
 
         public RenderTexture(int width, int height, int depth)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
@@ -174,11 +168,9 @@ namespace UnityEngine
     public sealed class ParticleSystem : Component
     {
         public int maxParticles = 1000;
-        public bool isPlaying { get; private set; }
 
         public void Play()
         {
-            isPlaying = true;
         }
     }
 
@@ -186,12 +178,7 @@ namespace UnityEngine
     {
         private string _state;
 
-        public void Play(string stateName)
-        {
-            _state = stateName;
-        }
-
-        public void Play(string stateName, int layer, float normalizedTime)
+        public void Play(string stateName, int layer = -1, float normalizedTime = 0)
         {
             _state = stateName;
         }
@@ -256,7 +243,7 @@ namespace UnityEngine
     {
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static RuntimePlatform platform = RuntimePlatform.Android;
-        public static ThreadPriority backgroundLoadingPriority = ThreadPriority.Normal;
+        public static ThreadPriority backgroundLoadingPriority;
 
         public static string persistentDataPath
         {
@@ -285,8 +272,7 @@ namespace UnityEngine
 
     public enum ThreadPriority
     {
-        Low = 0,
-        Normal = 2
+        Low = 0
     }
 
     public static class Debug

@@ -41,12 +41,7 @@ namespace UnityEngine
             _store = reload ? null : new Store();
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
-        public static int GetInt(string key, int defaultValue)
+        public static int GetInt(string key, int defaultValue = 0)
         {
             int value;
             return Data.Ints.TryGetValue(key, out value) ? value : defaultValue;

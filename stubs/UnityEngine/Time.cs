@@ -5,22 +5,12 @@ namespace UnityEngine
     public static class Time
     {
         public const float FrameLength = 1f / 60;
-        internal static float timeScaleValue = 1;
 
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        internal static float unscaledTime;
         public static float unscaledDeltaTime { get; internal set; }
+        public static float realtimeSinceStartup { get; internal set; }
 
-        public static float realtimeSinceStartup
-        {
-            get { return unscaledTime; }
-        }
-
-        public static float timeScale
-        {
-            get { return timeScaleValue; }
-            set { timeScaleValue = value; }
-        }
+        public static float timeScale { get; set; } = 1;
     }
 }

@@ -34,12 +34,7 @@ namespace UnityEngine
             get { return _parent == null ? this : _parent.root; }
         }
 
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
-        }
-
-        public void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform p, bool worldPositionStays = true)
         {
             var position = this.position;
             var rotation = this.rotation;
@@ -86,7 +81,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles
         {
             get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 TransformPoint(Vector3 point)

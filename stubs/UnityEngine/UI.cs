@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             _listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            _listeners.Remove(call);
-        }
-
         public void Invoke()
         {
             foreach (var call in _listeners.ToArray()) call();
@@ -59,21 +54,18 @@ namespace UnityEngine.UI
         public string text;
     }
 
-    public class Selectable : Behaviour
-    {
-        public bool interactable = true;
-    }
-
-    public class Button : Selectable
+    public class Button : Behaviour
     {
         public class ButtonClickedEvent : UnityEvent
         {
         }
 
+        public bool interactable = true;
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class Toggle : Selectable
+    // Named by a using alias only.
+    public class Toggle : Behaviour
     {
     }
 }

@@ -17,19 +17,13 @@ public class GesturesController : MonoBehaviour
     /// <summary>
     /// The shortest drag, in pixels, that counts as a swipe.
     /// </summary>
-    public float MinSwipeLength = 50f;
+    private const float MinSwipeLength = 50f;
 
     private Vector2 _touchStart;
 
     private void Awake()
     {
         DontDestroyOnLoad(this);
-    }
-
-    private void OnDestroy()
-    {
-        SwipeListener = null;
-        BackButtonListener = null;
     }
 
     private void Update()

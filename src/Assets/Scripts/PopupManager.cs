@@ -11,6 +11,8 @@ using UnityEngine.UI;
 /// </summary>
 public class PopupManager : MonoBehaviour
 {
+    private const string CrossPromoUrl = "https://play.google.com/store/apps/details?id=com.example.crosspromo";
+
     public delegate void PopupAction();
 
     public event PopupAction BuyPremiumListener;
@@ -27,7 +29,6 @@ public class PopupManager : MonoBehaviour
     public GameObject CrossPromoPopup;
     public Button CrossPromoButton;
     public Button CloseCrossPromoButton;
-    public string CrossPromoUrl = "https://play.google.com/store/apps/details?id=com.example.crosspromo";
 
     public GameObject ChristmasPopup;
     public Button ChristmasPackButton;

@@ -20,8 +20,8 @@ namespace Assets.Scripts.Utils
         private static readonly TimeSpan VideoInterval = TimeSpan.FromHours(1);
 
         private AchievementController _achievementController;
-        private GooglePlaySaveController _googlePlaySaveController;
-        private ICloudSaveController _iCloudSaveController;
+        private Action _loadProgress;
+        private Action<GameDataVO> _saveProgress;
         private UserData _userData;
         private AnalyticsController _analyticsController;
 
@@ -48,15 +48,19 @@ namespace Assets.Scripts.Utils
 
             if (Application.platform == RuntimePlatform.IPhonePlayer)
             {
-                _iCloudSaveController = gameObject.AddComponent<ICloudSaveController>();
-                _iCloudSaveController.GameSaveLoadedAction += TakeCloudProgress;
-                _iCloudSaveController.GameSaveConflictLoadedAction += TakeCloudProgress;
+                var iCloudSaveController = gameObject.AddComponent<ICloudSaveController>();
+                iCloudSaveController.GameSaveLoadedAction += TakeCloudProgress;
+                iCloudSaveController.GameSaveConflictLoadedAction += TakeCloudProgress;
+                _loadProgress = iCloudSaveController.Load;
+                _saveProgress = iCloudSaveController.Save;
             }
             else
             {
-                _googlePlaySaveController = gameObject.AddComponent<GooglePlaySaveController>();
-                _googlePlaySaveController.GameSaveLoadedAction += TakeCloudProgress;
-                _googlePlaySaveController.GameSaveConflictLoadedAction += TakeCloudProgress;
+                var googlePlaySaveController = gameObject.AddComponent<GooglePlaySaveController>();
+                googlePlaySaveController.GameSaveLoadedAction += TakeCloudProgress;
+                googlePlaySaveController.GameSaveConflictLoadedAction += TakeCloudProgress;
+                _loadProgress = googlePlaySaveController.Load;
+                _saveProgress = googlePlaySaveController.CreateNewSnapshot;
             }
         }
 
@@ -67,15 +71,7 @@ namespace Assets.Scripts.Utils
         public void Init()
         {
             AchievementController.LoadAchievements();
-
-            if (_iCloudSaveController != null)
-            {
-                _iCloudSaveController.Load();
-            }
-            else
-            {
-                _googlePlaySaveController.Load();
-            }
+            _loadProgress();
 
             if (LocalNotifications.LaunchedBy != null)
             {
@@ -88,28 +84,13 @@ namespace Assets.Scripts.Utils
         /// </summary>
         private void TakeCloudProgress(GameDataVO cloudData)
         {
-            if (cloudData.LastUnlockedLevel > _userData.LastLevel)
-            {
-                _userData.LastLevel = cloudData.LastUnlockedLevel;
-            }
-            if (cloudData.LastUnlockedChristmasLevel > _userData.LastChristmasLevel)
-            {
-                _userData.LastChristmasLevel = cloudData.LastUnlockedChristmasLevel;
-            }
-
-            var merged = new GameDataVO
+            _userData.LastLevel = Math.Max(_userData.LastLevel, cloudData.LastUnlockedLevel);
+            _userData.LastChristmasLevel = Math.Max(_userData.LastChristmasLevel, cloudData.LastUnlockedChristmasLevel);
+            _saveProgress(new GameDataVO
             {
                 LastUnlockedLevel = _userData.LastLevel,
                 LastUnlockedChristmasLevel = _userData.LastChristmasLevel
-            };
-            if (_iCloudSaveController != null)
-            {
-                _iCloudSaveController.Save(merged);
-            }
-            else
-            {
-                _googlePlaySaveController.CreateNewSnapshot(merged);
-            }
+            });
         }
 
         public void SetupVideoAvailableNotification()
