@@ -26,6 +26,13 @@ public class GesturesController : MonoBehaviour
         DontDestroyOnLoad(this);
     }
 
+    // Goes only with the whole game; the handlers of the scenes that went with it go too.
+    private void OnDestroy()
+    {
+        SwipeListener = null;
+        BackButtonListener = null;
+    }
+
     private void Update()
     {
         if (Input.GetKeyDown(KeyCode.Escape) && BackButtonListener != null)
