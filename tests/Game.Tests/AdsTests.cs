@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Reflection;
 using Assets.Scripts;
 using Assets.Scripts.Utils;
@@ -14,16 +12,10 @@ public class AdsTests
     private HeyzapController _ads;
     private int _closed;
 
-    internal static void Fresh()
-    {
-        Host.Reset();
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "sdkb-" + Guid.NewGuid());
-    }
-
     // From the splash to the home screen, as the player starts the game.
     internal static void StartGame()
     {
-        Fresh();
+        Play.Fresh();
         Player.Scenes.Register();
         Host.LoadScene("SplashScene");
         Host.Frame();
@@ -31,7 +23,7 @@ public class AdsTests
 
     private void StartAds(int selectedLevel)
     {
-        Fresh();
+        Play.Fresh();
         _userData = new GameObject("UserData").AddComponent<UserData>();
         _userData.SelectedLevel = selectedLevel;
         _userData.InterstitialClosedListener += count => _closed = count;

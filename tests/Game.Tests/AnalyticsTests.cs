@@ -1,4 +1,3 @@
-using Assets.Scripts.Game;
 using Assets.Scripts.Utils;
 using GameAnalyticsSDK;
 using UnityEngine;
@@ -10,17 +9,15 @@ public class AnalyticsTests
 {
     private static AnalyticsController StartAnalytics()
     {
-        AdsTests.Fresh();
+        Play.Fresh();
         return new GameObject("AnalyticsController").AddComponent<AnalyticsController>();
     }
 
     [Fact]
     public void PlayingTheIntroLevelFromHomeRecordsItsStart()
     {
-        AdsTests.StartGame();
-        Host.Run(7);
-        Object.FindObjectOfType<IntroController>().PlayButton.onClick.Invoke();
-        Host.Run(1);
+        Play.Start();
+        Play.Do("click PlayButton");
 
         Assert.Equal("GameScene", Host.ActiveScene);
         Assert.Contains("Start:Level0pack0", GameAnalytics.Events);

@@ -11,8 +11,7 @@ public class ComponentsTests
 {
     public ComponentsTests()
     {
-        Host.Reset();
-        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+        Play.Fresh();
     }
 
     private static GameObject Block(Component parent, string name, float y)

@@ -8,11 +8,17 @@ using Xunit;
 // would at the console.
 public static class Play
 {
-    // A first run from the splash to home.
-    public static UserData Start()
+    // An empty world, with PlayerPrefs in a fresh folder.
+    public static void Fresh()
     {
         Host.Reset();
         Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+    }
+
+    // A first run from the splash to home.
+    public static UserData Start()
+    {
+        Fresh();
         Scenes.Register();
         Host.LoadScene("SplashScene");
         Program.RunUntilIdle();

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Assets.Scripts;
 using Assets.Scripts.Game;
 using Assets.Scripts.UIControllers;
@@ -13,8 +12,7 @@ public class ScreensTests
 {
     public ScreensTests()
     {
-        Host.Reset();
-        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+        Play.Fresh();
     }
 
     // Built inactive, wired, then shown, as a scene's hidden popup is.

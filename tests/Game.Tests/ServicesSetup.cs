@@ -10,8 +10,7 @@ internal static class ServicesSetup
 {
     public static StringWriter Fresh()
     {
-        Host.Reset();
-        Host.DataPath = Path.Combine(Path.GetTempPath(), "services-" + Guid.NewGuid());
+        Play.Fresh();
         GameAnalytics.Events.Clear();
         LocalNotifications.Scheduled.Clear();
         LocalNotifications.LaunchedBy = null;

@@ -65,8 +65,7 @@ public class StateLevelsTests
     [Fact]
     public void MapsHaveOneTilePerLevelAndTheNewMechanicsComeWithTheirFirstLevels()
     {
-        Host.Reset();
-        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+        Play.Fresh();
         var userData = new GameObject("UserData").AddComponent<UserData>();
         var levels = new GameObject("LevelController").AddComponent<LevelController>();
         Assert.Equal(levels.TotalLevels, Walk(Read("map"))[0]);

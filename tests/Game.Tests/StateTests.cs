@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using Assets.Scripts;
 using Assets.Scripts.Game.VO;
 using Newtonsoft.Json;
@@ -12,8 +10,7 @@ public class StateTests
 {
     public StateTests()
     {
-        Host.Reset();
-        Host.DataPath = Directory.CreateTempSubdirectory().FullName;
+        Play.Fresh();
     }
 
     private static T Make<T>() where T : Component
