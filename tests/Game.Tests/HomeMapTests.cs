@@ -82,7 +82,7 @@ public class HomeMapTests
     {
         var map = OpenMap(5, 2);
 
-        for (int level = 0; level < 15; level++)
+        for (int level = 0; level <= UserData.LAST_FREE_LEVEL_NUMBER + 1; level++)
         {
             var tile = Tile(map, level);
             var label = tile.GetComponentInChildren<TextMesh>();
@@ -143,15 +143,18 @@ public class HomeMapTests
     }
 
     [Fact]
-    public void FreePlayerOnTheFirstPaidLevelGetsThePremiumPopupAndBuyingUnlocksNothing()
+    public void FreePlayerWinningTheLastFreeLevelGetsThePremiumPopupOnTheMapAndBuyingUnlocksNothing()
     {
         const int firstPaid = UserData.LAST_FREE_LEVEL_NUMBER + 1;
-        var map = OpenMap(firstPaid, firstPaid + 2);
-        var userData = Play.Find<UserData>();
+        var userData = Play.AtLevel(firstPaid - 1);
         var popups = Play.Find<PopupManager>();
         string asked = null;
         AndroidInAppPurchaseManager.ActionProductPurchased += result => asked = result.Purchase.SKU;
 
+        // The 20th level won: the rate prompt, the level-complete screen, then Next leads to the map.
+        Play.Do("right", "right", "right", "right", "click LaterButton", "click NextButton");
+        Assert.Equal("MapScene", Host.ActiveScene);
+        var map = Play.Find<MapController>();
         Assert.True(popups.PremiumPopup.activeSelf);
         Assert.Equal(firstPaid, userData.SelectedLevel);
         Assert.False(Tile(map, firstPaid).IsActive());
@@ -162,7 +165,7 @@ public class HomeMapTests
         Assert.True(popups.PremiumPopup.activeSelf);
         Assert.False(Tile(map, firstPaid).IsActive());
 
-        // Closed, it comes back on a tap on the paid level.
+        // Closed, it comes back on a tap on the paid level, which doesn't open.
         Play.Do("click ClosePremiumButton", "tap " + (firstPaid + 1));
         Assert.True(popups.PremiumPopup.activeSelf);
         Assert.Equal("MapScene", Host.ActiveScene);

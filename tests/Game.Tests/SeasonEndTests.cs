@@ -1,3 +1,4 @@
+using Assets.Scripts;
 using Assets.Scripts.Game.Map;
 using Notifications;
 using Player;
@@ -32,10 +33,16 @@ public class SeasonEndTests
         Assert.False(Shown("ChristmasWarnPopup"));
         Assert.Equal("MapScene", Host.ActiveScene);
 
+        // A free player past the last free Christmas level: back over the premium popup only closes it.
         userData.LastLevel = 8;
+        userData.LastChristmasLevel = UserData.LAST_FREE_CHRISTMAS_LEVEL_NUMBER + 1;
         Play.Do("tap christmas");
         Assert.Equal("ChristmasMapScene", Host.ActiveScene);
         Assert.True(userData.IsChristmasMap);
+        Assert.True(Shown("PremiumPopup"));
+        Play.Do("back");
+        Assert.False(Shown("PremiumPopup"));
+        Assert.Equal("ChristmasMapScene", Host.ActiveScene);
 
         Play.Do("tap christmas");
         Assert.Equal("MapScene", Host.ActiveScene);
@@ -90,9 +97,9 @@ public class SeasonEndTests
     [Fact]
     public void LastLevelWalksOntoTheLiftingExitThenPlaysTheOutroAndGoesHome()
     {
-        var userData = Play.AtLevel(14);
+        var userData = Play.AtLevel(UserData.LAST_FREE_LEVEL_NUMBER + 1);
         userData.IsPremium = true;
-        Play.Do("right", "right");
+        Play.Do("right", "right", "click LaterButton");
         Assert.True(userData.IsGamePassed);
 
         Assert.Null(Program.Do(new[] { "click", "NextButton" }));

@@ -10,7 +10,7 @@ namespace Assets.Scripts
     public class UserData : MonoBehaviour
     {
         public const int CHRISTMAS_POPUP_LEVEL = 8;
-        public const int LAST_FREE_LEVEL_NUMBER = 11;
+        public const int LAST_FREE_LEVEL_NUMBER = 19;
         public const int LAST_FREE_CHRISTMAS_LEVEL_NUMBER = 1;
 
         // The first main levels with colour balls and with bridges (invisible tiles).

@@ -118,6 +118,7 @@ namespace Assets.Scripts.Game.Map
 				// Unsubscribing first means a second tap during the two-second delay can't start
 				// another teleport and scene switch.
 				ChristmasTile.ClickListener -= ChristmasButtonClickListener;
+				RemoveListeners();
 				_isLevelSelected = true;
 
 				TeleportParticle.SetActive(false);
