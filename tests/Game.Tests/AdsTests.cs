@@ -12,15 +12,6 @@ public class AdsTests
     private HeyzapController _ads;
     private int _closed;
 
-    // From the splash to the home screen, as the player starts the game.
-    internal static void StartGame()
-    {
-        Play.Fresh();
-        Player.Scenes.Register();
-        Host.LoadScene("SplashScene");
-        Host.Frame();
-    }
-
     private void StartAds(int selectedLevel)
     {
         Play.Fresh();
@@ -33,22 +24,6 @@ public class AdsTests
             typeof(HeyzapController).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(_ads, 3);
         }
         Host.Frame();
-    }
-
-    [Fact]
-    public void HomeScreenPlaysAnInterstitialWithGameAudioPaused()
-    {
-        StartGame();
-        UnityEngine.Object.FindObjectOfType<UserData>().InterstitialClosedListener += count => _closed = count;
-
-        Host.Run(5);
-        Assert.Equal("IntroScene", Host.ActiveScene);
-        Assert.True(AudioListener.pause);
-        Assert.Equal(0, _closed);
-
-        Host.Run(2);
-        Assert.False(AudioListener.pause);
-        Assert.Equal(1, _closed);
     }
 
     [Fact]

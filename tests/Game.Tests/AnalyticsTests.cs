@@ -14,16 +14,6 @@ public class AnalyticsTests
     }
 
     [Fact]
-    public void PlayingTheIntroLevelFromHomeRecordsItsStart()
-    {
-        Play.Start();
-        Play.Do("click PlayButton");
-
-        Assert.Equal("GameScene", Host.ActiveScene);
-        Assert.Contains("Start:Level0pack0", GameAnalytics.Events);
-    }
-
-    [Fact]
     public void ProgressionEventsNameTheLevelAndPack()
     {
         var analytics = StartAnalytics();

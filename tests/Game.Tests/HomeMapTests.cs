@@ -163,7 +163,9 @@ public class HomeMapTests
         Assert.False(Tile(map, firstPaid).IsActive());
 
         // Closed, it comes back on a tap on the paid level.
-        Play.Do("click ClosePremiumButton", "tap " + (firstPaid + 1));
+        Play.Do("click ClosePremiumButton");
+        Assert.False(popups.PremiumPopup.activeSelf);
+        Play.Do("tap " + (firstPaid + 1));
         Assert.True(popups.PremiumPopup.activeSelf);
         Assert.Equal("MapScene", Host.ActiveScene);
         Assert.Empty(Host.Errors);

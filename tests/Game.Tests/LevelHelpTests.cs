@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using Assets.Scripts.Game;
 using Assets.Scripts.Game.VO;
+using Assets.Scripts.Utils;
 using GameAnalyticsSDK;
 using Player;
 using Scripts.Game;
@@ -134,6 +135,11 @@ public class LevelHelpTests
         Play.Do("click HintButton");
         Assert.True(Game._hintPopup.gameObject.activeSelf);
         Assert.False(Game.ButtonsPanel.activeSelf);
+        // A pack button asks the store for its pack.
+        string asked = null;
+        AndroidInAppPurchaseManager.ActionProductPurchased += result => asked = result.Purchase.SKU;
+        Play.Do("click PackButton2");
+        Assert.Equal(StoreController.Hints2Id, asked);
 
         Play.Do("click WatchButton");
         Assert.Equal(1, userData.HintsAvailable);

@@ -1,5 +1,6 @@
 using Assets.Scripts;
 using Assets.Scripts.UIControllers;
+using GameAnalyticsSDK;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +15,7 @@ public class PlayerStartTests
         Assert.Equal("IntroScene", Host.ActiveScene);
 
         Play.Do("click PlayButton");
+        Assert.Contains("Start:Level0pack0", GameAnalytics.Events);
         // Before each move: the arrow's turn (0 right, 90 up, 180 left, 270 down) at the steps the
         // path turns, no arrow between.
         var moves = new[] { "right", "right", "right", "up", "up", "up", "left", "left", "left", "down" };

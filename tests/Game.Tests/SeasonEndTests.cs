@@ -1,4 +1,5 @@
 using Assets.Scripts.Game.Map;
+using GameAnalyticsSDK;
 using Notifications;
 using Player;
 using UnityEngine;
@@ -150,5 +151,15 @@ public class SeasonEndTests
         var notification = Assert.Single(LocalNotifications.Scheduled);
         Assert.Equal(userData.IncentivizedAdShownTimestamp.AddHours(1), notification.FireTime);
         Assert.Empty(Host.Errors);
+
+        // Tapped, it opens the game again, which reports it.
+        var dataPath = Host.DataPath;
+        Host.Quit();
+        Host.Reset();
+        Host.DataPath = dataPath;
+        LocalNotifications.LaunchedBy = notification;
+        Host.LoadScene("SplashScene");
+        Program.RunUntilIdle();
+        Assert.Contains("notification:local:videoAvailable", GameAnalytics.Events);
     }
 }

@@ -1,11 +1,8 @@
-using System;
 using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Data;
 using Assets.Scripts.Game.VO;
 using Assets.Scripts.Utils;
-using GameAnalyticsSDK;
-using Notifications;
 using SA.Common.Pattern;
 using UnityEngine;
 using Xunit;
@@ -95,23 +92,5 @@ public class ServicesCloudTests
         {
             Application.platform = RuntimePlatform.Android;
         }
-    }
-
-    [Fact]
-    public void VideoNotificationIsScheduledOnceAndTheOneThatOpenedTheGameIsReported()
-    {
-        ServicesSetup.Fresh();
-        var natives = StartNatives(0, 0);
-        var shown = new DateTime(2024, 1, 1, 12, 0, 0);
-        _userData.IncentivizedAdShownTimestamp = shown;
-
-        natives.SetupVideoAvailableNotification();
-        natives.SetupVideoAvailableNotification();
-        Assert.Equal(shown.AddHours(1), Assert.Single(LocalNotifications.Scheduled).FireTime);
-
-        LocalNotifications.LaunchedBy = LocalNotifications.Scheduled[0];
-        natives.Init();
-        LocalNotifications.LaunchedBy = null;
-        Assert.Contains("notification:local:videoAvailable", GameAnalytics.Events);
     }
 }

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using GameAnalyticsSDK;
-using Notifications;
 using UnityEngine;
 
 // Shared start of the Services tests: a clean engine, PlayerPrefs in a fresh folder, and standard
@@ -11,9 +9,6 @@ internal static class ServicesSetup
     public static StringWriter Fresh()
     {
         Play.Fresh();
-        GameAnalytics.Events.Clear();
-        LocalNotifications.Scheduled.Clear();
-        LocalNotifications.LaunchedBy = null;
         var log = new StringWriter();
         Console.SetOut(log);
         return log;

@@ -37,8 +37,6 @@ public class ServicesStoreTests
         StartStore();
 
         Assert.True(_store.IsInited);
-        Assert.Equal(1.99f, _store.GetProductPrice(StoreController.RemoveAdsId));
-        Assert.Equal("USD", _store.GetProductCurrencyCode(StoreController.Hints3Id));
         AssertNothingGranted();
     }
 

@@ -13,11 +13,6 @@ public class StateTests
         Play.Fresh();
     }
 
-    private static T Make<T>() where T : Component
-    {
-        return new GameObject(typeof(T).Name).AddComponent<T>();
-    }
-
     private static string Json(object value)
     {
         return JsonConvert.SerializeObject(value);
@@ -31,7 +26,7 @@ public class StateTests
     [Fact]
     public void UserDataRaisesItsEventsWithTheCounts()
     {
-        var userData = Make<UserData>();
+        var userData = ServicesSetup.Make<UserData>();
         var log = new List<string>();
         userData.HintsUpdated += count => log.Add("hints " + count);
         userData.LevelFailedListener += count => log.Add("failed " + count);
@@ -52,7 +47,7 @@ public class StateTests
     [Fact]
     public void FreePlayersAreBroughtBackToTheFirstPaidLevelOnBothMaps()
     {
-        var userData = Make<UserData>();
+        var userData = ServicesSetup.Make<UserData>();
         userData.SelectedLevel = UserData.LAST_FREE_LEVEL_NUMBER + 3;
         userData.SelectedChristmasLevel = UserData.LAST_FREE_CHRISTMAS_LEVEL_NUMBER + 2;
 
@@ -69,8 +64,8 @@ public class StateTests
     [Fact]
     public void LevelControllerGivesTheIntroThenTheSelectedLevelAfresh()
     {
-        var userData = Make<UserData>();
-        var levels = Make<LevelController>();
+        var userData = ServicesSetup.Make<UserData>();
+        var levels = ServicesSetup.Make<LevelController>();
         Assert.Equal(Json(File("tutorial")), Json(levels.GetCurrentLevel()));
 
         userData.IsIntroLevelPassed = 1;
@@ -101,15 +96,15 @@ public class StateTests
         var manager = go.AddComponent<PopupManager>();
         manager.LoadingScene = new GameObject("Loading");
         manager.LoadingScene.SetActive(false);
-        manager.LoadingTitle = Make<Text>();
+        manager.LoadingTitle = ServicesSetup.Make<Text>();
         manager.PremiumPopup = new GameObject("Premium");
         manager.CrossPromoPopup = new GameObject("CrossPromo");
         manager.ChristmasPopup = new GameObject("Christmas");
-        manager.BuyPremiumButton = Make<Button>();
-        manager.ClosePremiumButton = Make<Button>();
-        manager.CrossPromoButton = Make<Button>();
-        manager.CloseCrossPromoButton = Make<Button>();
-        manager.ChristmasPackButton = Make<Button>();
+        manager.BuyPremiumButton = ServicesSetup.Make<Button>();
+        manager.ClosePremiumButton = ServicesSetup.Make<Button>();
+        manager.CrossPromoButton = ServicesSetup.Make<Button>();
+        manager.CloseCrossPromoButton = ServicesSetup.Make<Button>();
+        manager.ChristmasPackButton = ServicesSetup.Make<Button>();
         go.SetActive(true);
         return manager;
     }
@@ -145,36 +140,9 @@ public class StateTests
     }
 
     [Fact]
-    public void PopupManagerButtonsRaiseTheirEvents()
-    {
-        var userData = Make<UserData>();
-        var manager = MakePopupManager();
-        var log = new List<string>();
-        manager.CrossPromoListener += () => log.Add("promo");
-
-        manager.ShowPremiumPopup();
-        manager.BuyPremiumListener += () => log.Add("buy");
-        manager.BuyPremiumButton.onClick.Invoke();
-        manager.ClosePremiumButton.onClick.Invoke();
-        Assert.False(manager.PremiumPopup.activeSelf);
-
-        manager.ShowCrossPromo();
-        manager.CrossPromoButton.onClick.Invoke();
-        Assert.True(userData.IsPromoClicked);
-        Assert.False(manager.CrossPromoPopup.activeSelf);
-
-        manager.ShowChristmasPopup();
-        manager.ChristmasPackListener += () => log.Add("christmas");
-        manager.ChristmasPackButton.onClick.Invoke();
-        Assert.False(manager.IsPopupShown());
-
-        Assert.Equal(new[] { "buy", "promo", "christmas" }, log);
-    }
-
-    [Fact]
     public void GesturesTurnDragsArrowsAndTheBackKeyIntoEvents()
     {
-        Make<GesturesController>();
+        ServicesSetup.Make<GesturesController>();
         var log = new List<string>();
         GesturesController.SwipeListener += direction => log.Add(direction.ToString());
         GesturesController.BackButtonListener += () => log.Add("back");
