@@ -3,7 +3,8 @@
 // input: left, right, up, down (a swipe), back (the back key), click NAME (a button), tap N (level
 // tile N on a map; tap christmas: the seasonal tile), wait SECONDS, quit. After each command it
 // runs frames until the game is idle and prints one line: scene, level, the player's board
-// coordinate, hints, the popups shown. Progress is kept in ./.playerdata.
+// coordinate, hints, the popups shown (the loading overlay with its title). Progress is kept in
+// ./.playerdata.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -28,7 +29,7 @@ namespace Player
             Host.DataPath = Path.Combine(Directory.GetCurrentDirectory(), ".playerdata");
             Scenes.Register();
             Host.LoadScene("SplashScene");
-            RunUntilIdle();
+            RunUntilIdle("start");
             Console.WriteLine(Status("start"));
 
             string line;
@@ -49,7 +50,7 @@ namespace Player
                     Console.WriteLine("[" + line + "] " + error);
                     continue;
                 }
-                RunUntilIdle();
+                RunUntilIdle(line);
                 Console.WriteLine(Status(line));
             }
             Host.Quit();
@@ -166,16 +167,22 @@ namespace Player
 
         // Runs frames until, for QuietSeconds on end, no scene has loaded or waits to load, no tween
         // that ends is running, the player is not walking and the loading overlay is hidden (or a
-        // popup waits for the player).
-        public static void RunUntilIdle()
+        // popup waits for the player). Given the command, it also prints its status line each time
+        // the loading overlay comes up with a title.
+        public static void RunUntilIdle(string command = null)
         {
             float quiet = 0, ran = 0;
+            var title = "";
             while (quiet < QuietSeconds && ran < CapSeconds)
             {
                 var scene = Host.ActiveScene;
                 Host.Frame();
                 ran += Time.unscaledDeltaTime;
                 quiet = Busy() || scene != Host.ActiveScene ? 0 : quiet + Time.unscaledDeltaTime;
+                var popups = Object.FindObjectOfType<PopupManager>();
+                var shown = popups != null && popups.LoadingScene.activeSelf ? popups.LoadingTitle.text : "";
+                if (command != null && shown.Length > 0 && shown != title) Console.WriteLine(Status(command));
+                title = shown;
             }
         }
 
@@ -205,10 +212,11 @@ namespace Player
                 at = player.GetBoardCoordinates().X + "," + player.GetBoardCoordinates().Y;
             }
             Scenes.Popups.RemoveAll(p => p == null);
+            var popups = Object.FindObjectOfType<PopupManager>();
             var shown = new List<string>();
             foreach (var popup in Scenes.Popups)
             {
-                if (popup.activeInHierarchy) shown.Add(popup.name);
+                if (popup.activeInHierarchy) shown.Add(popup.name + (popups != null && popup == popups.LoadingScene ? "(" + popups.LoadingTitle.text + ")" : ""));
             }
             return "[" + command + "] scene=" + Host.ActiveScene + " level=" + level + " at=" + at
                 + " hints=" + (userData != null ? userData.HintsAvailable.ToString() : "-")

@@ -208,7 +208,7 @@ namespace UnityEngine
             Time.timeScale = 1;
             ActiveScene = null;
             AudioListener.pause = false;
-            Application.systemLanguage = SystemLanguage.English;
+            Application.systemLanguage = Application.MachineLanguage();
             Application.platform = RuntimePlatform.Android;
             PlayerPrefs.Clear(false);
             Errors.Clear();

@@ -3,6 +3,7 @@
 // particles, animators, the immediate GUI, the screen, the application, the log, the phone's Java side.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace UnityEngine
 {
@@ -241,9 +242,18 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        public static SystemLanguage systemLanguage = MachineLanguage();
         public static RuntimePlatform platform = RuntimePlatform.Android;
         public static ThreadPriority backgroundLoadingPriority;
+
+        // The phone's language: the machine's (LANG), English where the enum has no name for it.
+        internal static SystemLanguage MachineLanguage()
+        {
+            var culture = CultureInfo.CurrentUICulture;
+            SystemLanguage language;
+            return Enum.TryParse((culture.IsNeutralCulture ? culture : culture.Parent).EnglishName, out language)
+                ? language : SystemLanguage.English;
+        }
 
         public static string persistentDataPath
         {

@@ -8,10 +8,11 @@ using Xunit;
 // would at the console.
 public static class Play
 {
-    // An empty world, with PlayerPrefs in a fresh folder.
+    // An empty world, in English whatever the machine's language, with PlayerPrefs in a fresh folder.
     public static void Fresh()
     {
         Host.Reset();
+        Application.systemLanguage = SystemLanguage.English;
         Host.DataPath = Directory.CreateTempSubdirectory().FullName;
     }
 
