@@ -148,6 +148,12 @@ namespace UnityEngine
             Input.mouseDown = _pendingMouse.HasValue;
             if (_pendingMouse.HasValue) Input.mousePosition = _pendingMouse.Value;
             _pendingMouse = null;
+            // The first touch is also the mouse: pressed as it begins, the pointer where it is.
+            if (Input.touchList.Length > 0)
+            {
+                Input.mouseDown |= Input.touchList[0].phase == TouchPhase.Began;
+                Input.mousePosition = Input.touchList[0].position;
+            }
             if (Input.mouseDown && PointerTarget != null && PointerTarget.activeInHierarchy)
             {
                 foreach (var c in PointerTarget.components.ToArray())

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine (plain: state, frames, messages; nothing drawn).
-// Input: the host sets a key, a mouse press or touches for one frame.
+// Input: the host sets a key, a mouse press or touches for one frame; the first touch is also the mouse.
 using System.Collections.Generic;
 
 namespace UnityEngine

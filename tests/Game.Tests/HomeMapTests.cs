@@ -96,8 +96,12 @@ public class HomeMapTests
         Assert.Equal(1f, map.Posters[0].GetComponent<SpriteRenderer>().color.a);
         Assert.All(map.Posters.Skip(1), p => Assert.Equal(0x58 / 255f, p.GetComponent<SpriteRenderer>().color.a, 4));
 
+        var start = map.LevelContainer.transform.position.x;
         Play.Do("left");
         Assert.InRange(map.LevelContainer.transform.position.x, -70f, -5f);
+        // A drag moves the map as far back as forth; an up or down one doesn't move it sideways.
+        Play.Do("right", "up", "down");
+        Assert.Equal(start, map.LevelContainer.transform.position.x, 3);
         Play.Do(Enumerable.Repeat("left", 10).ToArray());
         Assert.Equal(-70f, map.LevelContainer.transform.position.x);
         Play.Do(Enumerable.Repeat("right", 10).ToArray());
