@@ -1,7 +1,8 @@
 // Stands for the Google Play games services plugin's saved games (GooglePlaySavedGamesManager,
 // GP_Snapshot, GP_SnapshotMeta, GP_SnapshotConflict): snapshots kept in memory by title, so that a load
 // lists what was saved. OtherDeviceSave stands for another device of the same player saving: this
-// device's next save under that title meets a conflict, which the listener resolves.
+// device's next save under that title meets a conflict, which the listener resolves. Each answer
+// comes on a later frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -35,7 +36,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
     public void LoadAvailableSavedGames()
     {
         AvailableGameSaves = _snapshots.Values.Select(s => s.meta).ToList();
-        ActionAvailableGameSavesLoaded?.Invoke(new GooglePlayResult(GP_GamesStatusCodes.STATUS_OK));
+        Answer(() => ActionAvailableGameSavesLoaded?.Invoke(new GooglePlayResult(GP_GamesStatusCodes.STATUS_OK)));
     }
 
     public void CreateNewSnapshot(string name, string description, Texture2D image, string data, long playedTime)
@@ -43,7 +44,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
         var snapshot = NewSnapshot(name, description);
         if (_savedElsewhere.Contains(name))
         {
-            ActionConflict?.Invoke(new GP_SnapshotConflict(snapshot, _snapshots[name], this));
+            Answer(() => ActionConflict?.Invoke(new GP_SnapshotConflict(snapshot, _snapshots[name], this)));
             return;
         }
         Store(snapshot);
@@ -52,7 +53,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
     public void DeleteSpanshotByName(string name)
     {
         var found = _snapshots.Remove(name);
-        ActionGameSaveRemoved?.Invoke(new GP_DeleteSnapshotResult(found ? GP_GamesStatusCodes.STATUS_OK : GP_GamesStatusCodes.STATUS_SNAPSHOT_NOT_FOUND));
+        Answer(() => ActionGameSaveRemoved?.Invoke(new GP_DeleteSnapshotResult(found ? GP_GamesStatusCodes.STATUS_OK : GP_GamesStatusCodes.STATUS_SNAPSHOT_NOT_FOUND)));
     }
 
     public void OtherDeviceSave(string name, string description)
@@ -65,7 +66,7 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
     {
         _snapshots[snapshot.meta.Title] = snapshot;
         _savedElsewhere.Remove(snapshot.meta.Title);
-        ActionGameSaveResult?.Invoke(new GP_SpanshotLoadResult(snapshot));
+        Answer(() => ActionGameSaveResult?.Invoke(new GP_SpanshotLoadResult(snapshot)));
     }
 
     private static GP_Snapshot NewSnapshot(string name, string description)

@@ -1,5 +1,8 @@
 // Stands for the native plugins' shared singleton (SA.Common.Pattern.Singleton<T>): the one live
-// instance of a manager, made on first use on its own object, which is kept across scene loads.
+// instance of a manager, made on first use on its own object, which is kept across scene loads. The
+// phone's plugin answers that object on a later frame, through the engine's message loop.
+using System;
+using System.Collections;
 using UnityEngine;
 
 namespace SA.Common.Pattern
@@ -19,6 +22,17 @@ namespace SA.Common.Pattern
                 }
                 return _instance;
             }
+        }
+
+        protected void Answer(Action answer)
+        {
+            StartCoroutine(Later(answer));
+        }
+
+        private static IEnumerator Later(Action answer)
+        {
+            yield return null;
+            answer();
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stands for the iOS native plugin's iCloud key-value store (iCloudManager, iCloudData): values kept in
-// memory by key; a request answers through OnCloudDataReceivedAction. ChangeExternally stands for another
-// device of the same player writing a value: the store tells OnStoreDidChangeExternally.
+// memory by key; a request answers through OnCloudDataReceivedAction on a later frame. ChangeExternally
+// stands for another device of the same player writing a value: the store tells OnStoreDidChangeExternally.
 using System;
 using System.Collections.Generic;
 using SA.Common.Pattern;
@@ -31,7 +31,7 @@ public class iCloudManager : Singleton<iCloudManager>
     {
         string value;
         _values.TryGetValue(key, out value);
-        OnCloudDataReceivedAction?.Invoke(new iCloudData(key, value));
+        Answer(() => OnCloudDataReceivedAction?.Invoke(new iCloudData(key, value)));
     }
 
     public void ChangeExternally(string key, string value)

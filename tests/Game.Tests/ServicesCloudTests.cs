@@ -5,6 +5,7 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Game.VO;
 using Assets.Scripts.Utils;
 using GameAnalyticsSDK;
+using Newtonsoft.Json;
 using Notifications;
 using SA.Common.Pattern;
 using UnityEngine;
@@ -42,6 +43,7 @@ public class ServicesCloudTests
 
         natives.Init();
         Host.Frame();
+        Host.Frame();
 
         Assert.Contains("Total Achievements:16", log.ToString());
         Assert.Equal(7, _userData.LastLevel);
@@ -49,6 +51,19 @@ public class ServicesCloudTests
         var kept = Assert.Single(Snapshots());
         Assert.DoesNotContain(kept.Title, new[] {"Phone", "Tablet"});
         Assert.Equal("{\"LastUnlockedLevel\":7,\"LastUnlockedChristmasLevel\":6}", kept.Description);
+    }
+
+    [Fact]
+    public void CorruptSnapshotFromAnotherDeviceIsReportedAndTheFirstRunStillReachesHome()
+    {
+        Play.Fresh();
+        Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave("Tablet", "{\"LastUnlockedLevel\":");
+        Player.Scenes.Register();
+        Host.LoadScene("SplashScene");
+        Player.Program.RunUntilIdle();
+
+        Assert.Equal("IntroScene", Host.ActiveScene);
+        Assert.IsType<JsonSerializationException>(Assert.Single(Host.Errors));
     }
 
     [Fact]
@@ -80,6 +95,7 @@ public class ServicesCloudTests
             var cloud = Singleton<iCloudManager>.Instance;
             cloud.setString("LastUnlockLevel", "9");
             StartNatives(4, 2).Init();
+            Host.Frame();
             Assert.Equal(9, _userData.LastLevel);
 
             cloud.ChangeExternally("LastUnlockLevel", "{\"LastUnlockedLevel\":3,\"LastUnlockedChristmasLevel\":7}");
@@ -89,6 +105,7 @@ public class ServicesCloudTests
             iCloudData saved = null;
             iCloudManager.OnCloudDataReceivedAction += data => saved = data;
             cloud.requestDataForKey("LastUnlockLevel");
+            Host.Frame();
             Assert.Equal("{\"LastUnlockedLevel\":9,\"LastUnlockedChristmasLevel\":7}", saved.stringValue);
         }
         finally
