@@ -1,8 +1,8 @@
 // Stands for the Heyzap ads SDK's interstitial and rewarded video ads (Heyzap.HZInterstitialAd,
 // Heyzap.HZIncentivizedAd) and banner options (Heyzap.HZBannerShowOptions). Fetch loads an ad at once;
-// Show uses it up and plays it for a placeholder length of game time, telling the display listener
-// "show" and "audio_starting", then "audio_finished" ("incentivized_result_complete" for a rewarded ad)
-// and "hide".
+// Show uses it up, prints one line with its kind and plays it for a placeholder length of game time,
+// telling the display listener "show" and "audio_starting", then "audio_finished"
+// ("incentivized_result_complete" for a rewarded ad) and "hide".
 using System;
 using System.Collections;
 using UnityEngine;
@@ -61,6 +61,7 @@ namespace Heyzap
                 return;
             }
             Available = false;
+            Debug.Log("Heyzap shows " + (_incentivized ? "a rewarded video ad" : "an interstitial ad"));
             var player = new GameObject("HeyzapAd").AddComponent<HZAdPlayer>();
             UnityEngine.Object.DontDestroyOnLoad(player.gameObject);
             player.StartCoroutine(Play(player.gameObject));

@@ -1,8 +1,9 @@
 // Stands for the phone's local-notification service (a device plugin): scheduled notifications are
-// kept in a list, and the notification that opened the app (none by default) is set by the host.
-// Host.Reset clears both.
+// kept in a list, each printed on one line as the phone would show it, and the notification that
+// opened the app (none by default) is set by the host. Host.Reset clears both.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace Notifications
@@ -34,6 +35,7 @@ namespace Notifications
         {
             Scheduled.RemoveAll(n => n.Id == id);
             Scheduled.Add(new LocalNotification {Id = id, FireTime = fireTime});
+            Debug.Log("Notification " + id + " at " + fireTime.ToString("yyyy-MM-dd HH:mm", CultureInfo.InvariantCulture) + ": " + title + ": " + message);
         }
     }
 }
