@@ -3,6 +3,7 @@ using Assets.Scripts;
 using Assets.Scripts.Data;
 using Assets.Scripts.Game.VO;
 using Assets.Scripts.Utils;
+using Newtonsoft.Json;
 using SA.Common.Pattern;
 using UnityEngine;
 using Xunit;
@@ -39,6 +40,7 @@ public class ServicesCloudTests
 
         natives.Init();
         Host.Frame();
+        Host.Frame();
 
         Assert.Contains("Total Achievements:16", log.ToString());
         Assert.Equal(7, _userData.LastLevel);
@@ -46,6 +48,19 @@ public class ServicesCloudTests
         var kept = Assert.Single(Snapshots());
         Assert.DoesNotContain(kept.Title, new[] {"Phone", "Tablet"});
         Assert.Equal("{\"LastUnlockedLevel\":7,\"LastUnlockedChristmasLevel\":6}", kept.Description);
+    }
+
+    [Fact]
+    public void CorruptSnapshotFromAnotherDeviceIsReportedAndTheFirstRunStillReachesHome()
+    {
+        Play.Fresh();
+        Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave("Tablet", "{\"LastUnlockedLevel\":");
+        Player.Scenes.Register();
+        Host.LoadScene("SplashScene");
+        Player.Program.RunUntilIdle();
+
+        Assert.Equal("IntroScene", Host.ActiveScene);
+        Assert.IsType<JsonSerializationException>(Assert.Single(Host.Errors));
     }
 
     [Fact]
@@ -77,6 +92,7 @@ public class ServicesCloudTests
             var cloud = Singleton<iCloudManager>.Instance;
             cloud.setString("LastUnlockLevel", "9");
             StartNatives(4, 2).Init();
+            Host.Frame();
             Assert.Equal(9, _userData.LastLevel);
 
             cloud.ChangeExternally("LastUnlockLevel", "{\"LastUnlockedLevel\":3,\"LastUnlockedChristmasLevel\":7}");
@@ -86,6 +102,7 @@ public class ServicesCloudTests
             iCloudData saved = null;
             iCloudManager.OnCloudDataReceivedAction += data => saved = data;
             cloud.requestDataForKey("LastUnlockLevel");
+            Host.Frame();
             Assert.Equal("{\"LastUnlockedLevel\":9,\"LastUnlockedChristmasLevel\":7}", saved.stringValue);
         }
         finally
