@@ -179,9 +179,10 @@ namespace Player
                 Host.Frame();
                 ran += Time.unscaledDeltaTime;
                 quiet = Busy() || scene != Host.ActiveScene ? 0 : quiet + Time.unscaledDeltaTime;
+                if (command == null) continue;
                 var popups = Object.FindObjectOfType<PopupManager>();
                 var shown = popups != null && popups.LoadingScene.activeSelf ? popups.LoadingTitle.text : "";
-                if (command != null && shown.Length > 0 && shown != title) Console.WriteLine(Status(command));
+                if (shown.Length > 0 && shown != title) Console.WriteLine(Status(command));
                 title = shown;
             }
         }
