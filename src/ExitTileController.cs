@@ -53,12 +53,12 @@ public class ExitTileController : MonoBehaviour, ITileController
 	        case 1:
 	            // Each step lowers by BlockStepY divided by that block's share of puzzles; a share
 	            // of zero divides by zero.
-	            FirstBlock.transform.DOLocalMoveY(FirstBlock.transform.position.y - BlockStepY/_firstCounter, 0.5f).OnComplete(FirstBlockRemove);
+	            FirstBlock.transform.DOLocalMoveY(FirstBlock.transform.localPosition.y - BlockStepY/_firstCounter, 0.5f).OnComplete(FirstBlockRemove);
 				break;
 			case 2:
 				if (FirstBlock.activeSelf)
-					FirstBlock.transform.DOLocalMoveY(FirstBlock.transform.position.y - BlockStepY * 2, 0.5f).OnComplete(FirstBlockRemove);
-				SecondBlock.transform.DOLocalMoveY(SecondBlock.transform.position.y - BlockStepY / _secondCounter, 0.5f).OnComplete(SecondBlockRemove);
+					FirstBlock.transform.DOLocalMoveY(FirstBlock.transform.localPosition.y - BlockStepY * 2, 0.5f).OnComplete(FirstBlockRemove);
+				SecondBlock.transform.DOLocalMoveY(SecondBlock.transform.localPosition.y - BlockStepY / _secondCounter, 0.5f).OnComplete(SecondBlockRemove);
 				break;
 			case 3:
 				break;

@@ -42,10 +42,10 @@ public class RotateController : MonoBehaviour
                     transform.Rotate(Vector3.up * delta);
                     break;
                 case "x":
-                    transform.Rotate(Vector3.forward * delta);
+                    transform.Rotate(Vector3.right * delta);
                     break;
                 case "z":
-                    transform.Rotate(Vector3.left * delta);
+                    transform.Rotate(Vector3.forward * delta);
                     break;
             }
 
@@ -60,7 +60,9 @@ public class RotateController : MonoBehaviour
 
     public void Rotate()
     {
-        // Started by name. Stop ends it through StopAllCoroutines.
+        // Started by name. Stop ends it through StopAllCoroutines. A running one is stopped
+        // first, as OnEnable and Start both call this on the first activation.
+        StopCoroutine("RotateCoroutine");
         StartCoroutine("RotateCoroutine");
     }
 

@@ -19,10 +19,10 @@ public class TweenController : MonoBehaviour
 		switch (Axis)
 		{
 			case "x":
-				_tweener = rectTransform.DOLocalMoveX(rectTransform.anchoredPosition.x + Distance, Duration).SetEase(Ease.OutBack).SetDelay(Delay);
+				_tweener = rectTransform.DOLocalMoveX(rectTransform.localPosition.x + Distance, Duration).SetEase(Ease.OutBack).SetDelay(Delay);
 				break;
 			case "y":
-				_tweener = rectTransform.DOLocalMoveY(rectTransform.anchoredPosition.y + Distance, Duration).SetEase(Ease.OutBack).SetDelay(Delay);
+				_tweener = rectTransform.DOLocalMoveY(rectTransform.localPosition.y + Distance, Duration).SetEase(Ease.OutBack).SetDelay(Delay);
 				break;
 		}
 	}
@@ -37,10 +37,10 @@ public class TweenController : MonoBehaviour
 		switch (Axis)
 		{
 			case "x":
-				_tweener = rectTransform.DOLocalMoveX(rectTransform.anchoredPosition.x + Distance, duration).SetEase(Ease.InBack).SetDelay(Delay);
+				_tweener = rectTransform.DOLocalMoveX(rectTransform.localPosition.x + Distance, duration).SetEase(Ease.InBack).SetDelay(Delay);
 				break;
 			case "y":
-				_tweener = rectTransform.DOLocalMoveY(rectTransform.anchoredPosition.y + Distance, duration).SetEase(Ease.InBack).SetDelay(Delay);
+				_tweener = rectTransform.DOLocalMoveY(rectTransform.localPosition.y + Distance, duration).SetEase(Ease.InBack).SetDelay(Delay);
 				break;
 		}
 	}

@@ -35,8 +35,10 @@ public class Wizzo
 
 		using (AndroidJavaClass unityInstanceClass = new AndroidJavaClass("net.mbc.wizzosdk.Wizzo"))
 		{
-			AndroidJavaObject wizzo = unityInstanceClass.CallStatic<AndroidJavaObject>("getInstance");
-			wizzo.Call("setCampaign", "wizzo");
+			using (AndroidJavaObject wizzo = unityInstanceClass.CallStatic<AndroidJavaObject>("getInstance"))
+			{
+				wizzo.Call("setCampaign", "wizzo");
+			}
 		}
 	}
 

@@ -25,7 +25,9 @@ public class ComponentsTests
     [Fact]
     public void ExitTileSinksABlockPerSolvedPuzzleRestoresAndLiftsUp()
     {
+        // Raised off the ground: the blocks sink by their own local steps.
         var exit = new GameObject("exit").AddComponent<ExitTileController>();
+        exit.transform.position = new Vector3(0, 1, 0);
         exit.FirstBlock = Block(exit, "first", 0.3f);
         exit.SecondBlock = Block(exit, "second", 0.15f);
         exit.SetTotalPuzzles(4);
@@ -40,6 +42,7 @@ public class ComponentsTests
         Assert.False(exit.FirstBlock.activeSelf);
         exit.RemoveBlock();
         Host.Run(0.6f);
+        Assert.Equal(0.075f, exit.SecondBlock.transform.localPosition.y, 3);
         Assert.True(exit.SecondBlock.activeSelf);
         exit.RemoveBlock();
         Host.Run(0.6f);
@@ -99,23 +102,41 @@ public class ComponentsTests
         Assert.Equal(new Vector3(4, 1, 0), control.GetAdjustedPosition(targets));
         Assert.Equal(4.3f, control.CameraObject.orthographicSize);
         Assert.Equal(-0.8f, control.Fog.localPosition.y);
+
+        // Each band between 6 and 9 has its own size, on narrow and wide screens.
+        control.SetCameraOrthographicSize(1f, 7);
+        Assert.Equal(3.8f, control.CameraObject.orthographicSize);
+        Assert.Equal(-0.3f, control.Fog.localPosition.y);
+        control.SetCameraOrthographicSize(1.6f, 7);
+        Assert.Equal(3.6f, control.CameraObject.orthographicSize);
+        Assert.Equal(-0.1f, control.Fog.localPosition.y);
     }
 
     [Fact]
     public void RotateControllerTurnsEachFrameUntilStopped()
     {
-        RotateController ball = null;
+        RotateController ball = null, tilted = null, rolled = null;
         Host.Build(() =>
         {
             ball = new GameObject("ball").AddComponent<RotateController>();
             ball.Speed = 40;
             ball.Axis = "y";
+            tilted = new GameObject("tilted").AddComponent<RotateController>();
+            tilted.Speed = 40;
+            tilted.Axis = "x";
+            rolled = new GameObject("rolled").AddComponent<RotateController>();
+            rolled.Speed = 40;
+            rolled.Axis = "z";
         });
         Host.Frame();
         var angle = ball.transform.eulerAngles.y;
         Assert.NotEqual(0, angle);
         Host.Frame();
-        Assert.NotEqual(angle, ball.transform.eulerAngles.y);
+        // Speed / 4 degrees a frame: one turning, though OnEnable and Start both start it.
+        Assert.Equal(10f, ball.transform.eulerAngles.y - angle, 3);
+        // The x and z axes turn about themselves.
+        Assert.Equal(new Vector3(ball.transform.eulerAngles.y, 0, 0), tilted.transform.eulerAngles);
+        Assert.Equal(new Vector3(0, 0, ball.transform.eulerAngles.y), rolled.transform.eulerAngles);
 
         ball.Stop();
         angle = ball.transform.eulerAngles.y;

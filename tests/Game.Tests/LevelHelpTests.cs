@@ -52,6 +52,13 @@ public class LevelHelpTests
         Play.Do("right");
         Assert.True(Game.UndoButton.interactable);
 
+        // Level 5: an undo on the solution path steps back along it.
+        Play.AtLevel(4);
+        Play.Do("right", "right", "click UndoButton");
+        Assert.Equal("1,0", At());
+        Assert.Equal(1, Play.Find<BoardController>().StepNumber);
+        Assert.True(Play.Find<BoardController>().IsOriginalPath());
+
         // Level 6: the first push drops the red ball into its hole.
         Play.AtLevel(6);
         Play.Do("click SubmitButton", "right");
@@ -104,6 +111,27 @@ public class LevelHelpTests
         Play.Do("up", "right", "click HintButton");
         Assert.Equal(0, userData.HintsAvailable);
         Assert.Equal(Trail(first[2], Segment(start, 2)), Field<Vector3[]>(board, "_hintTilesPositions"));
+        Assert.Empty(Host.Errors);
+    }
+
+    [Fact]
+    public void AHintOnALevelWithNoHolesShowsTheWholeWayToTheExit()
+    {
+        // Level 4: no holes, so every puzzle is solved; the way ends on the exit under its own
+        // SolutionId.
+        var userData = Play.AtLevel(3);
+        userData.HintsAvailable = 1;
+        var board = Play.Find<BoardController>();
+        var start = board.GetCurrentTile();
+        var way = Segment(start, 1);
+        way.Last().NextSolutionTileVOList[0].SolutionId = 1;
+        board.SetCorrectPathIds();
+
+        // Split at the teleport it jumps to.
+        Play.Do("click HintButton");
+        Assert.Equal(0, userData.HintsAvailable);
+        Assert.Equal(Trail(start, way.Take(2)), Field<Vector3[]>(board, "_hintTilesPositions"));
+        Assert.Equal(Trail(way[2], way.Skip(3)), Field<Vector3[]>(board, "_hintTilesPositions2"));
         Assert.Empty(Host.Errors);
     }
 

@@ -58,7 +58,8 @@ public class ServicesAchievementTests
         achievements.LevelFailedListener();
         Win(achievements, 1);
         Assert.False(Unlocked("VENI_VIDI_VICI"));
-        Win(achievements, 1);
+        // The next session's controller reads the count the win reset.
+        Win(new AchievementController(), 1);
         Assert.True(Unlocked("VENI_VIDI_VICI"));
 
         for (int i = 0; i < 9; i++) achievements.LevelFailedListener();

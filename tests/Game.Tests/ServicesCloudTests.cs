@@ -80,6 +80,16 @@ public class ServicesCloudTests
         Assert.Equal(12, _userData.LastLevel);
         Assert.Equal(5, _userData.LastChristmasLevel);
         Assert.Equal("{\"LastUnlockedLevel\":12,\"LastUnlockedChristmasLevel\":5}", Assert.Single(Snapshots()).Description);
+
+        // An older version's save, a bare level number, is merged the same way.
+        Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave(title, "14");
+        UnityEngine.Object.FindObjectOfType<GooglePlaySaveController>().CreateNewSnapshot(new GameDataVO {LastUnlockedLevel = 12, LastUnlockedChristmasLevel = 5});
+        Host.Frame();
+        Host.Frame();
+
+        Assert.Equal(14, _userData.LastLevel);
+        Assert.Equal(5, _userData.LastChristmasLevel);
+        Assert.Empty(Host.Errors);
     }
 
     [Fact]

@@ -470,13 +470,12 @@ namespace Scripts.Game
                 _currentTile = _tilesStepList[_tilesStepList.Count - 1];
             }
 
-            _currentStepNumber++;
+            _currentStepNumber += isUndo ? -1 : 1;
             if (_correctPathIds.Count > 0)
             {
                 // Position n in _correctPathIds is the tile expected after n steps. The first step
                 // off it clears _isOriginalPath for good, until RestoreLevel sets it again. Undo
-                // also raises the step count, so the check after an undo looks one index further
-                // along, not back.
+                // lowers the step count, so the check after an undo looks one index back.
                 if (_isOriginalPath && _currentStepNumber < _correctPathIds.Count && _currentTile.Id != _correctPathIds[_currentStepNumber])
                 {
                     _isOriginalPath = false;
@@ -745,7 +744,7 @@ namespace Scripts.Game
         {
             _isHintEnabled = true;
             SetHintTiles();
-            StartCoroutine(CreateHintParticles());
+            StartCoroutine("CreateHintParticles");
         }
 
         private IEnumerator CreateHintParticles()
@@ -958,8 +957,8 @@ namespace Scripts.Game
         /// Walks the solution chain from the current tile and splits it into one hint list per
         /// SolutionId. The first id is the current tile's own id, so index n of _correctPathIds is
         /// the tile expected after n steps. A tile with no next entries ends the walk and is added
-        /// to neither list. The final hint list is only stored when the id changes, so a chain that
-        /// ends without a change of SolutionId leaves its last segment out of _hintPathList.
+        /// to neither list; the hint list in progress is stored then, so the last segment is kept
+        /// whether or not the step onto that tile changes SolutionId.
         /// </summary>
         public void SetCorrectPathIds()
         {
@@ -986,6 +985,7 @@ namespace Scripts.Game
                 tileVO = _levelTileMap[nextTileVO.SolutionTileId];
                 if (tileVO.NextSolutionTileVOList.Count == 0)
                 {
+                    _hintPathList.Add(hintList);
                     break;
                 }
                 _correctPathIds.Add(tileVO.Id);

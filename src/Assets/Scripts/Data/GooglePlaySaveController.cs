@@ -66,10 +66,9 @@ namespace Assets.Scripts.Data
             GameDataVO save1 = new GameDataVO();
             GameDataVO save2 = new GameDataVO();
 
-            // Both descriptions are read as JSON here, with no bare-number form as in the load
-            // path.
-            save1 = JsonConvert.DeserializeObject<GameDataVO>(local.meta.Description);
-            save2 = JsonConvert.DeserializeObject<GameDataVO>(remote.meta.Description);
+            // As in the load path, a description under three characters is a bare level number.
+            save1 = local.meta.Description.Length < 3 ? new GameDataVO { LastUnlockedLevel = int.Parse(local.meta.Description) } : JsonConvert.DeserializeObject<GameDataVO>(local.meta.Description);
+            save2 = remote.meta.Description.Length < 3 ? new GameDataVO { LastUnlockedLevel = int.Parse(remote.meta.Description) } : JsonConvert.DeserializeObject<GameDataVO>(remote.meta.Description);
 
             // Each field takes its maximum on its own, so local 12/3 and remote 9/5 give 12/5.
             // Remote's other fields are kept.

@@ -91,7 +91,7 @@ namespace Assets.Scripts.Game
                     Fog.localPosition = new Vector3(Fog.localPosition.x, 0.2f, Fog.localPosition.z);
                     CameraObject.orthographicSize = 3.2f;
                 }
-                else if (longestMagnitude < 6)
+                else if (longestMagnitude < 7.5f)
                 {
                     Fog.localPosition = new Vector3(Fog.localPosition.x, -0.1f, Fog.localPosition.z);
                     CameraObject.orthographicSize = 3.6f;
@@ -119,7 +119,7 @@ namespace Assets.Scripts.Game
                     Fog.localPosition = new Vector3(Fog.localPosition.x, 0.2f, Fog.localPosition.z);
                     CameraObject.orthographicSize = 3.3f;
                 }
-                else if (longestMagnitude < 6)
+                else if (longestMagnitude < 7.5f)
                 {
                     Fog.localPosition = new Vector3(Fog.localPosition.x, -0.3f, Fog.localPosition.z);
                     CameraObject.orthographicSize = 3.8f;

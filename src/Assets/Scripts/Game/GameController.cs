@@ -939,7 +939,9 @@ namespace Assets.Scripts.Game
             StartCoroutine("FadeInScreen");
             _userData.IncrementLevelFailure();
 
-            _analyticsController.SendLevelStartEvent(_userData.SelectedLevel, _userData.IsChristmasMap);
+            _analyticsController.SendLevelStartEvent(
+                _userData.IsChristmasMap ? _userData.SelectedChristmasLevel : _userData.SelectedLevel,
+                _userData.IsChristmasMap);
             _heyzapController.ShowRestartLevelInterstitialAd();
         }
 
@@ -1712,6 +1714,10 @@ namespace Assets.Scripts.Game
 
 
             yield return new WaitForSeconds(0.01f);
+            if (currentRT != null)
+            {
+                Destroy(currentRT);
+            }
             currentRT = new RenderTexture(width, height, 24);
             ButtonsPanel.SetActive(false);
             _playerController.gameObject.SetActive(false);
@@ -1731,6 +1737,7 @@ namespace Assets.Scripts.Game
             // ReadPixels reads from RenderTexture.active, which is why currentRT is made active
             // first.
             tex.ReadPixels(new Rect(0, 0, width, height), 0, 0);
+            tex.Apply();
             _levelEndScene.SetTexture(tex);
         }
 

@@ -229,11 +229,8 @@ namespace Assets.Scripts.Game
             _holeTileController = ((TileController)tile.Controller);
 
             // A hole whose type differs from the held colour marks the drop as wrong for
-            // RemoveParticle and for the sound played on Undo.
-            if (tile.Type != Color)
-            {
-                _isWrongColor = true;
-            }
+            // RemoveParticle and for the sound played on Undo; each drop sets it anew.
+            _isWrongColor = tile.Type != Color;
 
             // Coordinates change when the put starts, before the tween arrives.
             _boardCoordinate.X = tile.X;
@@ -462,11 +459,12 @@ namespace Assets.Scripts.Game
             // Special idles play only with empty hands.
             if (!HasColorPicker())
             {
-                if (UnityEngine.Random.value < 0.33f)
+                var random = UnityEngine.Random.value;
+                if (random < 0.33f)
                 {
                     _animationComponent.Play("Guitar");
                 }
-                else if (UnityEngine.Random.value < 0.66f)
+                else if (random < 0.66f)
                 {
                     _animationComponent.Play("Selfie");
                 }

@@ -751,7 +751,8 @@ namespace Assets.Scripts.Game
 			// coloured look.
 			var tex = _mainMaterial.GetTexture("_MainTex");
 			_mainMaterial = NormalMaterial;
-			var material = GetComponent<Renderer>().material = BlendHoleMaterial;
+			GetComponent<Renderer>().material = BlendHoleMaterial;
+			var material = GetComponent<Renderer>().material;
 			material.SetTexture("_Input", tex );
 			material.SetFloat("_BlendStrength", 0);
 			while (currentTime < time)
@@ -856,7 +857,8 @@ namespace Assets.Scripts.Game
 			var function = Interpolate.Ease(Interpolate.EaseType.Linear);
 			var t = 0.0f;
 			var tex = _mainMaterial.GetTexture("_MainTex");
-			var material = GetComponent<Renderer>().material =BlendSpecialTilesMaterial;
+			GetComponent<Renderer>().material = BlendSpecialTilesMaterial;
+			var material = GetComponent<Renderer>().material;
 			material.SetTexture("_Input", tex);
 			material.SetFloat("_BlendStrength", reverseBlend ? 1 : 0);
 			while (currentTime < time)

@@ -379,10 +379,11 @@ namespace Assets.Scripts.Utils
                     _achievmentResolver.RoofLegend();
                 }
                 
+                // The reset comes after the checks above, which need the pre-win failure count,
+                // and before the save, so the next session starts from zero too.
+                _currentLoseSession = 0;
                 PlayerPrefs.SetInt(CurrentLoseSession, _currentLoseSession);
                 PlayerPrefs.SetInt(CurrentWinSession, _currentWinSession);
-                // The reset comes after the checks above, which need the pre-win failure count.
-                _currentLoseSession = 0;
             } else if (_userData.SelectedLevel == TutorialLastLevel) {
                 _achievmentResolver.FirstSteps();
             }
