@@ -72,20 +72,22 @@ public class ServicesCloudTests
         var title = Assert.Single(Snapshots()).Title;
 
         // Another device saves under the same title; this one's next save meets it.
-        Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave(title, "{\"LastUnlockedLevel\":9,\"LastUnlockedChristmasLevel\":5}");
-        UnityEngine.Object.FindObjectOfType<GooglePlaySaveController>().CreateNewSnapshot(new GameDataVO {LastUnlockedLevel = 12, LastUnlockedChristmasLevel = 3});
-        Host.Frame();
-        Host.Frame();
+        void SaveMeeting(string otherDevicesSave, GameDataVO save)
+        {
+            Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave(title, otherDevicesSave);
+            UnityEngine.Object.FindObjectOfType<GooglePlaySaveController>().CreateNewSnapshot(save);
+            Host.Frame();
+            Host.Frame();
+        }
+
+        SaveMeeting("{\"LastUnlockedLevel\":9,\"LastUnlockedChristmasLevel\":5}", new GameDataVO {LastUnlockedLevel = 12, LastUnlockedChristmasLevel = 3});
 
         Assert.Equal(12, _userData.LastLevel);
         Assert.Equal(5, _userData.LastChristmasLevel);
         Assert.Equal("{\"LastUnlockedLevel\":12,\"LastUnlockedChristmasLevel\":5}", Assert.Single(Snapshots()).Description);
 
         // An older version's save, a bare level number, is merged the same way.
-        Singleton<GooglePlaySavedGamesManager>.Instance.OtherDeviceSave(title, "14");
-        UnityEngine.Object.FindObjectOfType<GooglePlaySaveController>().CreateNewSnapshot(new GameDataVO {LastUnlockedLevel = 12, LastUnlockedChristmasLevel = 5});
-        Host.Frame();
-        Host.Frame();
+        SaveMeeting("14", new GameDataVO {LastUnlockedLevel = 12, LastUnlockedChristmasLevel = 5});
 
         Assert.Equal(14, _userData.LastLevel);
         Assert.Equal(5, _userData.LastChristmasLevel);
