@@ -11,7 +11,7 @@ public interface ITileController
 {
 	bool IsActive();
 
-	void SetTeleportColor(int teleportColor10);
+	void SetTeleportColor(int teleportColor);
 
 	void Execute();
 

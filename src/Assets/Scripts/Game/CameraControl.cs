@@ -76,9 +76,9 @@ namespace Assets.Scripts.Game
         /// Wide screens above 1.4 aspect get smaller sizes than narrower ones for the same spread,
         /// and fog moves lower as the spread grows.
         /// </summary>
-        public void SetCameraOrthographicSize(float cameraObjectAspect0, float longestMagnitude)
+        public void SetCameraOrthographicSize(float aspect, float longestMagnitude)
         {
-            if (cameraObjectAspect0 > 1.4f)
+            if (aspect > 1.4f)
             {
                 // Spreads of 12 or more match no band, so size and fog keep their previous values.
                 if (longestMagnitude < 3)

@@ -475,10 +475,10 @@ namespace Assets.Scripts.Game
             }
         }
 
-        public void Undo(VO.TileVO nextTile0, SwipeDirection direction1, VO.TileVO currentTile)
+        public void Undo(VO.TileVO destinationTile, SwipeDirection direction, VO.TileVO currentTile)
         {
-            _destinationTileVO = nextTile0;
-            _direction = direction1;
+            _destinationTileVO = destinationTile;
+            _direction = direction;
 
             // Undo of a pick: the player holds a picker of this tile's colour and stands on a
             // picker tile. The picker goes back to its saved tile before the player walks back.

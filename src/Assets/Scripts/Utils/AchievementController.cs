@@ -267,13 +267,13 @@ namespace Assets.Scripts.Utils
             SA.Common.Pattern.Singleton<GooglePlayManager>.Instance.LoadAchievements();
         }
 
-        private void OnAchivmentsUpdated(GP_AchievementResult obj)
+        private void OnAchivmentsUpdated(GP_AchievementResult result)
         {
             // Increment never calls TrackAction, so incremental achievements that complete are
             // only tracked here.
-            if (obj.Response == GP_GamesStatusCodes.STATUS_ACHIEVEMENT_UNLOCKED)
+            if (result.Response == GP_GamesStatusCodes.STATUS_ACHIEVEMENT_UNLOCKED)
             {
-                Debug.Log("Unlocked Incremental Achievement Wizzo - " + obj.achievementId + " " + obj.Response);
+                Debug.Log("Unlocked Incremental Achievement Wizzo - " + result.achievementId + " " + result.Response);
                 _wizzoController.TrackAction(Wizzo.ACTION.ACHIEVEMENT);
             }
         }

@@ -108,7 +108,7 @@ namespace Assets.Scripts.Game.Map
 			}
 		}
 
-		protected void ChristmasButtonClickListener(int obj)
+		protected void ChristmasButtonClickListener(int levelNumber)
 		{
 			// Start passes -1 here to return from the seasonal map. That works only while
 			// LastLevel is at or above the popup level, and the tile's own level number is never
