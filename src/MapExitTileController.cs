@@ -17,14 +17,14 @@ public class MapExitTileController : ExitTileController
 
 		// Each value is rounded to tenths. The block is hidden only when progress exactly fills
 		// its counter.
-		var removeIndex1 = Mathf.Round(_currentPuzzle * 10f / _firstCounter) / 10f;
-		var removeIndex2 = Mathf.Round((_currentPuzzle - _firstCounter) * 10f / _secondCounter) / 10f;
+		var firstBlockProgress = Mathf.Round(_currentPuzzle * 10f / _firstCounter) / 10f;
+		var secondBlockProgress = Mathf.Round((_currentPuzzle - _firstCounter) * 10f / _secondCounter) / 10f;
 
 		switch (_currentBlock)
 		{
 			case 1:
-				FirstBlock.transform.localPosition -= new Vector3(0, BlockStepY * removeIndex1, 0);
-				if (removeIndex1 == 1)
+				FirstBlock.transform.localPosition -= new Vector3(0, BlockStepY * firstBlockProgress, 0);
+				if (firstBlockProgress == 1)
 				{
 					FirstBlock.SetActive(false);
 				}
@@ -32,8 +32,8 @@ public class MapExitTileController : ExitTileController
 
 			case 2:
 				FirstBlock.SetActive(false);
-				SecondBlock.transform.localPosition -= new Vector3(0, BlockStepY * removeIndex2, 0);
-				if (removeIndex2 == 1)
+				SecondBlock.transform.localPosition -= new Vector3(0, BlockStepY * secondBlockProgress, 0);
+				if (secondBlockProgress == 1)
 				{
 					SecondBlock.SetActive(false);
 				}

@@ -131,7 +131,7 @@ public class LevelHelpTests
         Play.Do("click HintButton");
         Assert.Equal(0, userData.HintsAvailable);
         Assert.Equal(Trail(start, way.Take(2)), Field<Vector3[]>(board, "_hintTilesPositions"));
-        Assert.Equal(Trail(way[2], way.Skip(3)), Field<Vector3[]>(board, "_hintTilesPositions2"));
+        Assert.Equal(Trail(way[2], way.Skip(3)), Field<Vector3[]>(board, "_hintTilesPositionsAfterTeleport"));
         Assert.Empty(Host.Errors);
     }
 

@@ -41,7 +41,7 @@ namespace Scripts.Game
 
         private List<TileVO> _teleportTiles;
         private Vector3[] _hintTilesPositions;
-        private Vector3[] _hintTilesPositions2;
+        private Vector3[] _hintTilesPositionsAfterTeleport;
         private bool _isHintEnabled;
 
         private List<int> _correctPathIds;
@@ -757,8 +757,8 @@ namespace Scripts.Game
             while (_isHintEnabled && _hintTilesPositions.Length > 1)
             {
                 TweenHintParticle(_hintTilesPositions);
-                if(_hintTilesPositions2.Length > 1)
-                    TweenHintParticle(_hintTilesPositions2);
+                if(_hintTilesPositionsAfterTeleport.Length > 1)
+                    TweenHintParticle(_hintTilesPositionsAfterTeleport);
                 yield return new WaitForSeconds(1f);
             }
             _isHintEnabled = false;
@@ -832,17 +832,17 @@ namespace Scripts.Game
             // trail.
             _hintTilesPositions = new Vector3[lastIndex - currentIndex + 1];
             _hintTilesPositions[0] = new Vector3(_currentTile.Obj.transform.position.x, 0, _currentTile.Obj.transform.position.z);
-            int m = 1;
+            int pointIndex = 1;
             for (int i = currentIndex; i < lastIndex; i++)
             {
-                _hintTilesPositions[m++] = new Vector3(correctPathTiles[i].Obj.transform.position.x, 0, correctPathTiles[i].Obj.transform.position.z);
+                _hintTilesPositions[pointIndex++] = new Vector3(correctPathTiles[i].Obj.transform.position.x, 0, correctPathTiles[i].Obj.transform.position.z);
             }
 
-            _hintTilesPositions2 = new Vector3[correctPathTiles.Count - lastIndex];
-            m = 0;
+            _hintTilesPositionsAfterTeleport = new Vector3[correctPathTiles.Count - lastIndex];
+            pointIndex = 0;
             for (int i = lastIndex; i < correctPathTiles.Count; i++)
             {
-                _hintTilesPositions2[m++] = new Vector3(correctPathTiles[i].Obj.transform.position.x, 0, correctPathTiles[i].Obj.transform.position.z);
+                _hintTilesPositionsAfterTeleport[pointIndex++] = new Vector3(correctPathTiles[i].Obj.transform.position.x, 0, correctPathTiles[i].Obj.transform.position.z);
             }
         }
 

@@ -19,8 +19,8 @@ namespace Assets.Scripts.Game
             var distance = 0f;
             // Starting on the first target means with no active targets the result is that
             // target's own position; an empty list throws.
-            var longestMagnitudeTextA = _targets[0];
-            var longestMagnitudeTextB = _targets[0];
+            var farthestTargetA = _targets[0];
+            var farthestTargetB = _targets[0];
             for (var i = 0; i < _targets.Count; i++)
             {
                 if (!_targets[i].gameObject.activeSelf)
@@ -41,17 +41,17 @@ namespace Assets.Scripts.Game
                     if (testDistance > distance)
                     {
                         distance = testDistance;
-                        longestMagnitudeTextA = _targets[i];
-                        longestMagnitudeTextB = _targets[j];
+                        farthestTargetA = _targets[i];
+                        farthestTargetB = _targets[j];
                     }
                 }
             }
 
-            var p1 = longestMagnitudeTextA.position;
-            var p2 = longestMagnitudeTextB.position;
+            var p1 = farthestTargetA.position;
+            var p2 = farthestTargetB.position;
             var targetDirection = p2 - p1;
             // Midpoint of the pair: points at x 0 and x 8 give x 4.
-            var adjustedPosition = longestMagnitudeTextA.position + (0.5f * targetDirection);
+            var adjustedPosition = farthestTargetA.position + (0.5f * targetDirection);
 
             // newCameraPosition is set up but not used; the midpoint is what goes back.
             var newCameraPosition = transform.position;

@@ -1415,22 +1415,22 @@ namespace Assets.Scripts.Game
                 }
             }
 
-            var str = string.Empty;
+            var loadingTitle = string.Empty;
             if (!_userData.IsChristmasMap)
             {
                 if (_userData.SelectedLevel < 3)
                 {
-                    str = _levelPrefix + (_userData.SelectedLevel + 1);
+                    loadingTitle = _levelPrefix + (_userData.SelectedLevel + 1);
                     if (_userData.IsIntroLevelPassed == 0)
                     {
-                        str = string.Empty;
+                        loadingTitle = string.Empty;
                     }
 
-                    _popupManager.ShowLoadingScene(str, 1.3f);
+                    _popupManager.ShowLoadingScene(loadingTitle, 1.3f);
                 }
                 else
                 {
-                    _popupManager.ShowLoadingScene(str, 1.3f);
+                    _popupManager.ShowLoadingScene(loadingTitle, 1.3f);
                 }
             }
             else

@@ -155,19 +155,19 @@ namespace Assets.Scripts.Game.Map
 
 			// The index is one past the last free level, which is the first paid tile in _tiles.
 			// It reads the seasonal limit on the seasonal map.
-			var lastFreeLevel = 0;
+			var firstPaidLevel = 0;
 			if (_userData.IsChristmasMap)
 			{
-				lastFreeLevel = UserData.LAST_FREE_CHRISTMAS_LEVEL_NUMBER + 1;
+				firstPaidLevel = UserData.LAST_FREE_CHRISTMAS_LEVEL_NUMBER + 1;
 			}
 			else
 			{
-				lastFreeLevel = UserData.LAST_FREE_LEVEL_NUMBER + 1;
+				firstPaidLevel = UserData.LAST_FREE_LEVEL_NUMBER + 1;
 			}
 
-			_tiles[lastFreeLevel].Obj.GetComponent<MapTileController>().Activate(null);
-			_tiles[lastFreeLevel].Obj.GetComponent<MapTileController>().SetColor(1);
-			LevelClickedListener(lastFreeLevel);
+			_tiles[firstPaidLevel].Obj.GetComponent<MapTileController>().Activate(null);
+			_tiles[firstPaidLevel].Obj.GetComponent<MapTileController>().SetColor(1);
+			LevelClickedListener(firstPaidLevel);
 		}
 
 		protected virtual void BuildMap()
@@ -371,12 +371,12 @@ namespace Assets.Scripts.Game.Map
 			Player.PlayIdleAnimation();
 			yield return new WaitForSeconds(1.2f);
 
-			var levelnumber = tile.GetComponent<MapTileController>().LevelNumber;
-			Debug.Log(levelnumber);
+			var levelNumber = tile.GetComponent<MapTileController>().LevelNumber;
+			Debug.Log(levelNumber);
 			// This skips tiles with a negative level number.
-			if (levelnumber >= 0)
+			if (levelNumber >= 0)
 			{
-				StartLevel(tile.GetComponent<MapTileController>().LevelNumber);
+				StartLevel(levelNumber);
 			}
 		}
 
@@ -489,7 +489,7 @@ namespace Assets.Scripts.Game.Map
 				return;
 			}
 
-			var tempMousePosition = Vector3.zero;
+			var mouseDelta = Vector3.zero;
 			// This records the press position on mouse-driven platforms. The drag itself is read
 			// only from touches.
 			if (Input.GetMouseButtonDown(0))
@@ -511,15 +511,15 @@ namespace Assets.Scripts.Game.Map
 							break;
 
 						case TouchPhase.Moved:
-							tempMousePosition = (Vector3)Input.touches[0].position - _mousePosition;
+							mouseDelta = (Vector3)Input.touches[0].position - _mousePosition;
 							_mousePosition = Input.touches[0].position;
 							break;
 					}
 
 					// Each frame, the target moves by one tenth of the finger's movement in
 					// pixels.
-					_targetPosition = LevelContainer.transform.position + new Vector3(tempMousePosition.x * 0.1f, 0, 0);
-					_targetPosterPosition = PosterContainer.transform.position + new Vector3(tempMousePosition.x * 0.1f, 0, 0) / 1.6f;
+					_targetPosition = LevelContainer.transform.position + new Vector3(mouseDelta.x * 0.1f, 0, 0);
+					_targetPosterPosition = PosterContainer.transform.position + new Vector3(mouseDelta.x * 0.1f, 0, 0) / 1.6f;
 				}
 			}
 
@@ -535,14 +535,14 @@ namespace Assets.Scripts.Game.Map
 				// Once the map is past a bound, only a drag back inward moves it again.
 				if (LevelContainer.transform.position.x > 0)
 				{
-					if (tempMousePosition.x < 0)
+					if (mouseDelta.x < 0)
 					{
 						UpdatePosition(lerpedMapVector, lerpedPosterVector);
 					}
 				}
 				else if (LevelContainer.transform.position.x < -70)
 				{
-					if (tempMousePosition.x > 0)
+					if (mouseDelta.x > 0)
 					{
 						UpdatePosition(lerpedMapVector, lerpedPosterVector);
 					}
