@@ -63,27 +63,24 @@ namespace Assets.Scripts.Data
             //This conflit resolutions strategy is the best, 
             //as it allos us to combine all the diveces progress into single save file
 
-            GameDataVO save1 = new GameDataVO();
-            GameDataVO save2 = new GameDataVO();
-
             // As in the load path, a description under three characters is a bare level number.
-            save1 = local.meta.Description.Length < 3 ? new GameDataVO { LastUnlockedLevel = int.Parse(local.meta.Description) } : JsonConvert.DeserializeObject<GameDataVO>(local.meta.Description);
-            save2 = remote.meta.Description.Length < 3 ? new GameDataVO { LastUnlockedLevel = int.Parse(remote.meta.Description) } : JsonConvert.DeserializeObject<GameDataVO>(remote.meta.Description);
+            GameDataVO localSave = local.meta.Description.Length < 3 ? new GameDataVO { LastUnlockedLevel = int.Parse(local.meta.Description) } : JsonConvert.DeserializeObject<GameDataVO>(local.meta.Description);
+            GameDataVO remoteSave = remote.meta.Description.Length < 3 ? new GameDataVO { LastUnlockedLevel = int.Parse(remote.meta.Description) } : JsonConvert.DeserializeObject<GameDataVO>(remote.meta.Description);
 
             // Each field takes its maximum on its own, so local 12/3 and remote 9/5 give 12/5.
             // Remote's other fields are kept.
-            if (save1.LastUnlockedLevel >= save2.LastUnlockedLevel)
-                save2.LastUnlockedLevel = save1.LastUnlockedLevel;
+            if (localSave.LastUnlockedLevel >= remoteSave.LastUnlockedLevel)
+                remoteSave.LastUnlockedLevel = localSave.LastUnlockedLevel;
 
-            if (save1.LastUnlockedChristmasLevel >= save2.LastUnlockedChristmasLevel)
-                save2.LastUnlockedChristmasLevel = save1.LastUnlockedChristmasLevel;
+            if (localSave.LastUnlockedChristmasLevel >= remoteSave.LastUnlockedChristmasLevel)
+                remoteSave.LastUnlockedChristmasLevel = localSave.LastUnlockedChristmasLevel;
 
             #endregion
 
             #endregion
 
             if (GameSaveConflictLoadedAction != null)
-                GameSaveConflictLoadedAction(save2);
+                GameSaveConflictLoadedAction(remoteSave);
 
         }
 
@@ -94,9 +91,9 @@ namespace Assets.Scripts.Data
         void ActionAvailableGameSavesLoaded(GooglePlayResult res) {
             // Detaches first, so one load request delivers at most once.
             GooglePlaySavedGamesManager.ActionAvailableGameSavesLoaded -= ActionAvailableGameSavesLoaded;
-            GameDataVO save1 = new GameDataVO();
+            GameDataVO snapshotSave = new GameDataVO();
             // Starts at default values, so with no saves listeners get a default GameDataVO.
-            GameDataVO save2 = new GameDataVO();
+            GameDataVO mergedSave = new GameDataVO();
 
             if (res.IsSucceeded) {
 
@@ -107,26 +104,26 @@ namespace Assets.Scripts.Data
                     // int.Parse throws if it is not numeric.
                     if (meta.Description.Length < 3)
                     {
-                        save1 = new GameDataVO();
-                        save1.LastUnlockedLevel = int.Parse(meta.Description);
+                        snapshotSave = new GameDataVO();
+                        snapshotSave.LastUnlockedLevel = int.Parse(meta.Description);
 
                     }
                     else
                     {
-                        save1 = JsonConvert.DeserializeObject<GameDataVO>(meta.Description);
+                        snapshotSave = JsonConvert.DeserializeObject<GameDataVO>(meta.Description);
 
                     }
                         
 
-                    if (save1.LastUnlockedLevel >= save2.LastUnlockedLevel)
-                        save2.LastUnlockedLevel = save1.LastUnlockedLevel;
+                    if (snapshotSave.LastUnlockedLevel >= mergedSave.LastUnlockedLevel)
+                        mergedSave.LastUnlockedLevel = snapshotSave.LastUnlockedLevel;
 
-                    if (save1.LastUnlockedChristmasLevel >= save2.LastUnlockedChristmasLevel)
-                        save2.LastUnlockedChristmasLevel = save1.LastUnlockedChristmasLevel;
+                    if (snapshotSave.LastUnlockedChristmasLevel >= mergedSave.LastUnlockedChristmasLevel)
+                        mergedSave.LastUnlockedChristmasLevel = snapshotSave.LastUnlockedChristmasLevel;
                 }
                 // Listeners run only on success. A failed load is just logged.
                 if(GameSaveLoadedAction!=null)
-                    GameSaveLoadedAction(save2);
+                    GameSaveLoadedAction(mergedSave);
             } else {
                 Debug.Log("Available Game Saves Load failed");
             }

@@ -70,8 +70,8 @@ namespace Assets.Scripts.Data
         void HandleOnStoreDidChangeExternally(List<iCloudData> changedData)
         {
             // Starts at defaults, so the result is the maximum over all changed entries.
-            GameDataVO loadedData1 = new GameDataVO();
-            GameDataVO loadedData2 = new GameDataVO();
+            GameDataVO entryData = new GameDataVO();
+            GameDataVO mergedData = new GameDataVO();
             // Every changed entry is parsed as save data, whatever its key.
             foreach (iCloudData eachData in changedData)
             {
@@ -79,27 +79,27 @@ namespace Assets.Scripts.Data
                 Debug.Log("Cloud data with key:  " + eachData.stringValue + " was changed");
                 if (eachData.stringValue.Length < 3)
                 {
-                    loadedData1 = new GameDataVO();
-                    loadedData1.LastUnlockedLevel = int.Parse(eachData.stringValue);
+                    entryData = new GameDataVO();
+                    entryData.LastUnlockedLevel = int.Parse(eachData.stringValue);
 
                 }
                 else
                 {
-                    loadedData1 = JsonConvert.DeserializeObject<GameDataVO>(eachData.stringValue);
+                    entryData = JsonConvert.DeserializeObject<GameDataVO>(eachData.stringValue);
 
                 }
 
-                if (loadedData1.LastUnlockedLevel >= loadedData2.LastUnlockedLevel)
-                    loadedData2.LastUnlockedLevel = loadedData1.LastUnlockedLevel;
+                if (entryData.LastUnlockedLevel >= mergedData.LastUnlockedLevel)
+                    mergedData.LastUnlockedLevel = entryData.LastUnlockedLevel;
 
-                if (loadedData1.LastUnlockedChristmasLevel >= loadedData2.LastUnlockedChristmasLevel)
-                    loadedData2.LastUnlockedChristmasLevel = loadedData1.LastUnlockedChristmasLevel;
+                if (entryData.LastUnlockedChristmasLevel >= mergedData.LastUnlockedChristmasLevel)
+                    mergedData.LastUnlockedChristmasLevel = entryData.LastUnlockedChristmasLevel;
 
             }
 
             // Merged external changes go to the conflict listener, not the load listener.
             if (GameSaveConflictLoadedAction != null)
-                GameSaveConflictLoadedAction(loadedData2);
+                GameSaveConflictLoadedAction(mergedData);
         }
 
         public void Save(GameDataVO gameData)
