@@ -39,7 +39,7 @@ public class ExitTileController : MonoBehaviour, ITileController
 
 		// With 4 puzzles, puzzles 1 and 2 give 0.25 and 0.5, so first block; 3 and 4 use the
 		// second. A total of zero divides by zero.
-		if ((float)_currentPuzzle/(float)_totalPuzzles <= 0.5f)
+		if ((float)_currentPuzzle / _totalPuzzles <= 0.5f)
 		{
 			_currentBlock = 1;
 		}

@@ -6,7 +6,7 @@ public class MapExitTileController : ExitTileController
 	{
 		// Progress up to half the puzzles lowers the first block, and anything above that uses the
 		// second block.
-		if ((float)_currentPuzzle / (float)_totalPuzzles <= 0.5f)
+		if ((float)_currentPuzzle / _totalPuzzles <= 0.5f)
 		{
 			_currentBlock = 1;
 		}

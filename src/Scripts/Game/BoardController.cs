@@ -391,7 +391,7 @@ namespace Scripts.Game
         {
             if (tile.Type != TileType.Exit)
             {
-                GameObject tileGameObject = Instantiate(TileGameObject) as GameObject;
+                GameObject tileGameObject = Instantiate(TileGameObject);
 
                 var controller = tileGameObject.GetComponent<TileController>();
                 tileGameObject.transform.SetParent(_levelContainer.transform);
@@ -432,7 +432,7 @@ namespace Scripts.Game
             }
             else
             {
-                GameObject tileGameObject = Instantiate(ExitTileGameObject) as GameObject;
+                GameObject tileGameObject = Instantiate(ExitTileGameObject);
                 var column =  tileGameObject.GetComponent<ExitTileController>().Column;
                 column.GetComponent<Renderer>().material = TileController.ColumnMaterial;
                 // Exit tiles are placed here by grid coordinates. Other tiles are assumed to be
@@ -848,7 +848,7 @@ namespace Scripts.Game
 
         public bool IsActive()
         {
-            return (!(_levelVO == null));
+            return _levelVO != null;
         }
 
         public void LiftExitTile()

@@ -428,8 +428,8 @@ namespace Assets.Scripts.Game.Map
 				_isLevelSelected = true;
 				// After finishing the game, the player walks onto the exit tile. AnimateExitTile
 				// runs when that move is reported.
-				Player.GetComponent<PlayerController>().GoToNextTile(_finishTileVO, SwipeDirection.Right);
-				Player.GetComponent<PlayerController>().PlayerMoveListener += AnimateExitTile;
+				Player.GoToNextTile(_finishTileVO, SwipeDirection.Right);
+				Player.PlayerMoveListener += AnimateExitTile;
 			}
 
 			if (_userData.IsChristmasPackPassed)
@@ -659,7 +659,7 @@ namespace Assets.Scripts.Game.Map
 			GameObject tileGO = null;
 			if (tile.Type != TileType.Exit)
 			{
-				tileGO = (GameObject)Instantiate(TilePrefab);
+				tileGO = Instantiate(TilePrefab);
 				tileGO.GetComponent<MapTileController>().ClickListener += LevelClickedListener;
 				if (tile.Type == TileType.Start)
 				{
@@ -671,7 +671,7 @@ namespace Assets.Scripts.Game.Map
 			}
 			else
 			{
-				tileGO = (GameObject)Instantiate(ExitTilePrefab);
+				tileGO = Instantiate(ExitTilePrefab);
 				// The exit tile's visual progress is measured against 100 puzzles.
 				tileGO.GetComponent<MapExitTileController>().SetTotalPuzzles(100);
 				tileGO.GetComponent<MapExitTileController>().SetCurrentPuzzle(_lastUnlockedLevel);
