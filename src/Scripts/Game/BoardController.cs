@@ -589,13 +589,11 @@ namespace Scripts.Game
                 _tilesStepList[_tilesStepList.Count - 2].Controller.Activate(PreviousTileActivatedCallback);
                 if (_currentTile.Type == TileType.Bridge)
                 {
-                    List<TileVO> tiles = new List<TileVO>();
                     _currentTile.Controller.ResetButton();
                     foreach (int id in _currentTile.BindIDs)
                     {
                         if (_levelTileMap.ContainsKey(id))
                         {
-                            tiles.Add(_levelTileMap[id]);
                             _levelTileMap[id].Controller.Deactivate();
                         }
                     }
@@ -647,12 +645,10 @@ namespace Scripts.Game
 
         private void BridgeTriggerListener(List<int> bindTileIDs)
         {
-            List<TileVO> tiles = new List<TileVO>();
             foreach (int id in bindTileIDs)
             {
                 if (_levelTileMap.ContainsKey(id))
                 {
-                    tiles.Add(_levelTileMap[id]);
                     _levelTileMap[id].Controller.Activate(() => onBridgeActivate());
                 }
             }
@@ -720,8 +716,7 @@ namespace Scripts.Game
             {
                 tiles.Add(tileVO.Obj.transform);
             }
-            Vector3 newPosition = cameraControlComponent.GetAdjustedPosition(tiles);
-            cameraControlComponent.transform.position = newPosition;
+            cameraControlComponent.transform.position = cameraControlComponent.GetAdjustedPosition(tiles);
         }
 
         /// <summary>

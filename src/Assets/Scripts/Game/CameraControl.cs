@@ -47,15 +47,9 @@ namespace Assets.Scripts.Game
                 }
             }
 
-            var p1 = farthestTargetA.position;
-            var p2 = farthestTargetB.position;
-            var targetDirection = p2 - p1;
+            var targetDirection = farthestTargetB.position - farthestTargetA.position;
             // Midpoint of the pair: points at x 0 and x 8 give x 4.
             var adjustedPosition = farthestTargetA.position + (0.5f * targetDirection);
-
-            // newCameraPosition is set up but not used; the midpoint is what goes back.
-            var newCameraPosition = transform.position;
-            newCameraPosition.x = adjustedPosition.x;
 
             // Resizing happens as a side effect of computing the position.
             SetCameraOrthographicSize(CameraObject.aspect, targetDirection.magnitude);

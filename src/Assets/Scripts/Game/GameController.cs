@@ -138,7 +138,6 @@ namespace Assets.Scripts.Game
             _levelPrefix = LocalizationManager.GetTermTranslation("level") + " ";
 
 
-            disabledRestartColor = new Color();
             ColorUtility.TryParseHtmlString("#C8C8C880", out disabledRestartColor);
             _audioSource = GetComponent<AudioSource>();
             _popupManager = FindObjectOfType<PopupManager>();
@@ -1591,8 +1590,7 @@ namespace Assets.Scripts.Game
             TeleportParticle.transform.position = _playerController.transform.position + new Vector3(0, 0.6f, 0);
             TeleportParticle.SetActive(true);
 
-            var particlesArr = TeleportParticle.GetComponentsInChildren<ParticleSystem>();
-            foreach (var item in particlesArr)
+            foreach (var item in TeleportParticle.GetComponentsInChildren<ParticleSystem>())
             {
                 item.Play();
             }
@@ -1625,8 +1623,7 @@ namespace Assets.Scripts.Game
             TeleportParticle.transform.position = tile.Obj.transform.position + new Vector3(0, 0.6f, 0);
             TeleportParticle.SetActive(true);
 
-            var particlesArr = TeleportParticle.GetComponentsInChildren<ParticleSystem>();
-            foreach (var item in particlesArr)
+            foreach (var item in TeleportParticle.GetComponentsInChildren<ParticleSystem>())
             {
                 item.Play();
             }

@@ -704,7 +704,6 @@ namespace Assets.Scripts.Game
 			if (ParticleFlame != null)
 			{
 				var particles = ParticleFlame.GetComponentsInChildren<ParticleSystem>();
-				var maxParticles = _maxParticles;
 				var t = 0.0f;
 				while (currentTime < time)
 				{
@@ -713,7 +712,7 @@ namespace Assets.Scripts.Game
 					currentTime += Time.deltaTime;
 					foreach (var ps in particles)
 					{
-						ps.maxParticles = (Int32)(maxParticles * (1 - t));
+						ps.maxParticles = (Int32)(_maxParticles * (1 - t));
 					}
 					yield return new WaitForEndOfFrame();
 				}
