@@ -419,7 +419,7 @@ namespace Assets.Scripts.Game
 
         /// <summary>
         /// Swipes after the exit move are ignored. _isLevelPassed is set when the player steps onto
-        /// a type 2 tile of a solved puzzle.
+        /// the exit tile of a solved puzzle.
         /// </summary>
         public void AddMoveCommand(SwipeDirection direction)
         {
@@ -478,8 +478,8 @@ namespace Assets.Scripts.Game
 
         /// <summary>
         /// Resolves one swipe. A colour ball ahead is pushed only if the tile beyond it is an
-        /// active empty tile of type 0, type 3 or a normal tile, or a colour hole of the ball's
-        /// colour; otherwise the move is refused. The type 2 exit needs IsPuzzleSolved, and a
+        /// active empty Normal or Extra tile, or one that became normal, or a colour hole of the
+        /// ball's colour; otherwise the move is refused. The exit needs IsPuzzleSolved, and a
         /// colour picker can be held one at a time.
         /// </summary>
         public void MovePlayer(SwipeDirection direction)
@@ -512,7 +512,7 @@ namespace Assets.Scripts.Game
 
                     if (nextNextTile != null && nextNextTile.Controller.IsActive() &&
                         nextNextTile.Controller.GetColorBall() == null
-                        && (nextNextTile.Type == 0 || nextNextTile.Type == 3 || nextNextTile.IsNormalTile) &&
+                        && (nextNextTile.Type == TileType.Normal || nextNextTile.Type == TileType.Extra || nextNextTile.IsNormalTile) &&
                         !_playerController.HasColorPicker())
                     {
                         ShootTheBall();
@@ -559,7 +559,7 @@ namespace Assets.Scripts.Game
                         HandleCantMoveState(direction);
                     }
                 }
-                else if (neighborTileObj.Type == 2 && !_boardController.IsPuzzleSolved)
+                else if (neighborTileObj.Type == TileType.Exit && !_boardController.IsPuzzleSolved)
                 {
                     HandleCantMoveState(direction);
                 }
@@ -567,7 +567,7 @@ namespace Assets.Scripts.Game
                 {
                     _playerController.PutColorPickerToPosition(_nextTile, direction);
                 }
-                else if (_nextTile.Type == 2)
+                else if (_nextTile.Type == TileType.Exit)
                 {
                     if (_boardController.IsPuzzleSolved)
                     {
@@ -631,7 +631,7 @@ namespace Assets.Scripts.Game
         /// <summary>
         /// Called after every completed step. On a normal move it resets the undo streak and
         /// handles tutorial, loss and stuck checks. During undo it keeps stepping back while the
-        /// tile reached is type 4, and clears _isUndo only when it lands on another type.
+        /// tile reached is a slide, and clears _isUndo only when it lands on another type.
         /// </summary>
         private void PlayerMovedListener(BoardCoordinate boardCoordinate)
         {
@@ -725,7 +725,7 @@ namespace Assets.Scripts.Game
                 // The undo path marks the tile as reached by undo, the third argument, instead of
                 // as a new step.
                 _boardController.SetCurrentTile(_nextTile, false, true);
-                if (_boardController.GetCurrentTile().Type == 4)
+                if (_boardController.GetCurrentTile().Type == TileType.Slide)
                 {
                     SwipeDirection direction = _boardController.GetDirectionByTiles(_boardController.GetCurrentTile(),
                         _boardController.GetPreviousTile());
@@ -776,7 +776,7 @@ namespace Assets.Scripts.Game
 
             // Moving back between two teleports replays the teleport effect instead of walking
             // between them.
-            if (_nextTile.Type == 5 && _boardController.GetCurrentTile().Type == 5) //teleports
+            if (_nextTile.Type == TileType.Teleport && _boardController.GetCurrentTile().Type == TileType.Teleport)
             {
                 TeleportEventListener(_nextTile);
             }

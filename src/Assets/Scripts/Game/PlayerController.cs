@@ -113,7 +113,7 @@ namespace Assets.Scripts.Game
             _hasStick = false;
             _animationComponent.Play("Idle");
             //scale to 1
-            transform.localScale = new Vector3(1f, 1f, 1f);
+            transform.localScale = Vector3.one;
             //rotate 270 on y axis
             transform.rotation = Quaternion.Euler(new Vector3(0, 270, 0));
 
@@ -260,7 +260,7 @@ namespace Assets.Scripts.Game
             // Detached from the hand so it stays at the hole while it sinks. With no parent, the
             // local moves below are world moves.
             _colorPicker.transform.parent = null;
-            _colorPicker.transform.DORotate(new Vector3(0f, 0, 0), 0.1f);
+            _colorPicker.transform.DORotate(Vector3.zero, 0.1f);
 
             // Sinks 1 unit over 0.5 * speed scale. RemoveColorPicker then destroys it and fires
             // the move event.
@@ -347,8 +347,8 @@ namespace Assets.Scripts.Game
                 onComplete();
             });
 
-            // Type 4 tiles add a hop: up 0.3 and back, 0.2 s each way, starting 0.2 s in.
-            if (tile.Type == 4)
+            // Slide tiles add a hop: up 0.3 and back, 0.2 s each way, starting 0.2 s in.
+            if (tile.Type == VO.TileType.Slide)
             {
                 transform.DOLocalMoveY(0.3f, 0.2f).SetLoops(2, LoopType.Yoyo).SetDelay(0.2f);
             }

@@ -253,7 +253,7 @@ namespace Assets.Scripts.Game
 			if (_lifeSteps == 0)
 			{
 				_isActive = false;
-				TweenTile(DefaultFallingDepthY * -1, blendTime, 0, null, Ease.Linear);
+				TweenTile(-DefaultFallingDepthY, blendTime, 0, null, Ease.Linear);
 
 				switch (_model.Type)
 				{
@@ -434,7 +434,7 @@ namespace Assets.Scripts.Game
 			_isActive = true;
 			_model = model;
 			_lifeSteps = 1;
-			transform.position = new Vector3(model.X * TileScale, DefaultFallingDepthY *0, model.Y * TileScale);
+			transform.position = new Vector3(model.X * TileScale, 0, model.Y * TileScale);
 			_model.IsNormalTile = false;
 			_model.IsFirstHint = true;
 			_mainMaterial = NormalMaterial;
@@ -461,8 +461,7 @@ namespace Assets.Scripts.Game
 				{
 					_colorPicker = Instantiate(GreenMaterialColorPicker);
 					_colorPicker.transform.SetParent(ColorPickerPlaceholder);
-					_colorPicker.transform.localPosition = new Vector3(0, 0, 0);
-					transform.position += new Vector3(0, 0, 0);
+					_colorPicker.transform.localPosition = Vector3.zero;
 				}
 				else
 				{
@@ -477,8 +476,7 @@ namespace Assets.Scripts.Game
 				{
 					_colorPicker = Instantiate(RedMaterialColorPicker);
 					_colorPicker.transform.SetParent(ColorPickerPlaceholder);
-					_colorPicker.transform.localPosition = new Vector3(0, 0, 0);
-					transform.position += new Vector3(0, 0, 0);
+					_colorPicker.transform.localPosition = Vector3.zero;
 					
 				}
 				else if (model.IsColorBall)
@@ -486,8 +484,7 @@ namespace Assets.Scripts.Game
 					_colorBall = new ColorBallVO();
 					_colorBall.gameObject = Instantiate(RedColorBall);
 					_colorBall.gameObject.transform.SetParent(ColorPickerPlaceholder);
-					_colorBall.gameObject.transform.localPosition = new Vector3(0, 0, 0);
-					transform.position += new Vector3(0, 0, 0);
+					_colorBall.gameObject.transform.localPosition = Vector3.zero;
 					_colorBall.Color = TYPE_RED;
 					_colorBall.tile = model;
 				
@@ -505,8 +502,7 @@ namespace Assets.Scripts.Game
 				{
 					_colorPicker = Instantiate(BlueMaterialColorPicker);
 					_colorPicker.transform.SetParent(ColorPickerPlaceholder);
-					_colorPicker.transform.localPosition = new Vector3(0, 0,0);
-					transform.position += new Vector3(0, 0, 0);
+					_colorPicker.transform.localPosition = Vector3.zero;
 				}
 				else
 				{
@@ -521,16 +517,14 @@ namespace Assets.Scripts.Game
 				{
 					_colorPicker = Instantiate(YellowMaterialColorPicker);
 					_colorPicker.transform.SetParent(ColorPickerPlaceholder);
-					_colorPicker.transform.localPosition = new Vector3(0,0, 0);
-					transform.position += new Vector3(0, 0, 0);
+					_colorPicker.transform.localPosition = Vector3.zero;
 				}
 				else if (model.IsColorBall)
 				{
 					_colorBall = new ColorBallVO();
 					_colorBall.gameObject = Instantiate(YellowColorBall);
 					_colorBall.gameObject.transform.SetParent(ColorPickerPlaceholder);
-					_colorBall.gameObject.transform.localPosition = new Vector3(0, 0, 0);
-					transform.position += new Vector3(0, 0, 0);
+					_colorBall.gameObject.transform.localPosition = Vector3.zero;
 					_colorBall.Color = TYPE_YELLOW;
 					_colorBall.tile = model;
 
@@ -586,7 +580,7 @@ namespace Assets.Scripts.Game
 			// The flame is moved to the tile and then parented, so it follows later tile tweens.
 			if (ParticleFlame != null)
 			{
-				ParticleFlame.transform.position = transform.position + new Vector3(0, 0, 0);
+				ParticleFlame.transform.position = transform.position;
 				ParticleFlame.transform.SetParent(transform);
 			}
 			_tileRenderer.material = _mainMaterial;
@@ -610,7 +604,7 @@ namespace Assets.Scripts.Game
 		{
 			if(_currentButtonObject != null)
 			{
-				_currentButtonObject.transform.DOLocalMoveY(-0.1f, 0.5f * 1.0f);
+				_currentButtonObject.transform.DOLocalMoveY(-0.1f, 0.5f);
 			}
 		}
 
@@ -618,7 +612,7 @@ namespace Assets.Scripts.Game
 		{
 			if (_currentButtonObject != null)
 			{
-				_currentButtonObject.transform.DOLocalMoveY(0, 0.5f * 1.0f);
+				_currentButtonObject.transform.DOLocalMoveY(0, 0.5f);
 			}
 		}
 
