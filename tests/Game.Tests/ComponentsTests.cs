@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The first commit's small components doing their jobs through the stand-ins.
+// The small components at work through the stand-ins.
 public class ComponentsTests
 {
     public ComponentsTests()
