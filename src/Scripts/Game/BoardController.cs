@@ -160,7 +160,7 @@ namespace Scripts.Game
                 }
             }
 
-            Destroy(_levelContainer.gameObject);
+            Destroy(_levelContainer);
         }
 
         public void SetCurrentColorBall(ColorBallVO colorBall)

@@ -489,10 +489,10 @@ namespace Assets.Scripts.Game
             _isShotInHole = false;
 
             _nextTile = _boardController.GetNextTile(_boardController.GetCurrentTile(), direction);
-            TileVO neighborTileObj = _boardController.CheckTileByDirection(_boardController.GetCurrentTile(), direction);
+            TileVO neighborTile = _boardController.CheckTileByDirection(_boardController.GetCurrentTile(), direction);
 
             //tile is not null
-            if (neighborTileObj != null)
+            if (neighborTile != null)
             {
                 // Undo and restart are locked for the duration of the move and turned back on from
                 // ExecuteNextCommandIfPossible once the player is idle.
@@ -531,7 +531,7 @@ namespace Assets.Scripts.Game
                     }
                 }
                     //pick up color picker
-                else if (neighborTileObj.IsColorPicker)
+                else if (neighborTile.IsColorPicker)
                 {
                     if (!_playerController.HasColorPicker())
                     {
@@ -544,7 +544,7 @@ namespace Assets.Scripts.Game
 
                         // The picker is grabbed only when it is the very next tile; if the slide
                         // stops earlier the player just moves there.
-                        if (_nextTile == neighborTileObj)
+                        if (_nextTile == neighborTile)
                         {
                             _playerController.PickColorPicker(_nextTile.Controller.GetColorPicker(), _nextTile,
                                 direction);
@@ -559,7 +559,7 @@ namespace Assets.Scripts.Game
                         HandleCantMoveState(direction);
                     }
                 }
-                else if (neighborTileObj.Type == TileType.Exit && !_boardController.IsPuzzleSolved)
+                else if (neighborTile.Type == TileType.Exit && !_boardController.IsPuzzleSolved)
                 {
                     HandleCantMoveState(direction);
                 }
