@@ -1590,9 +1590,9 @@ namespace Assets.Scripts.Game
             TeleportParticle.transform.position = _playerController.transform.position + new Vector3(0, 0.6f, 0);
             TeleportParticle.SetActive(true);
 
-            foreach (var item in TeleportParticle.GetComponentsInChildren<ParticleSystem>())
+            foreach (var particle in TeleportParticle.GetComponentsInChildren<ParticleSystem>())
             {
-                item.Play();
+                particle.Play();
             }
 
             StartCoroutine(TeleportDelayCoroutine(tile));
@@ -1623,9 +1623,9 @@ namespace Assets.Scripts.Game
             TeleportParticle.transform.position = tile.Obj.transform.position + new Vector3(0, 0.6f, 0);
             TeleportParticle.SetActive(true);
 
-            foreach (var item in TeleportParticle.GetComponentsInChildren<ParticleSystem>())
+            foreach (var particle in TeleportParticle.GetComponentsInChildren<ParticleSystem>())
             {
-                item.Play();
+                particle.Play();
             }
 
             _playerController.transform.DOScale(1f, 0.2f);
